@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Facebook.Unity;
-using DrariRen;
 using UnityEngine;
 
 public class SessionManager : SimpleSingletonBehaviour<SessionManager>
