@@ -89,7 +89,7 @@ public class GameplayOverviewUI : UIGenericPanel
     {
         for (int i = 0; i < gameState.playerList.Length; i++)
         {
-            if (gameState.playerList[i].inRound == SessionManager.PlayerState.CONNECTED)
+            if (gameState.playerList[i].inRound != SessionManager.PlayerState.DISCONNECTED)
             {
                 SetMarkerPos(CourseManager.Instance.GetCourseNormPos(gameState.hole, gameState.playerList[i].ballPosition), i);
             }
@@ -145,7 +145,7 @@ public class GameplayOverviewUI : UIGenericPanel
         for (int i = 0; i < markerImageArray.Length; i++)
         {
             // Markers without a sprite are never given one, because a null sprite skips the swap.
-            if (gameState.playerList[i].inRound == SessionManager.PlayerState.CONNECTED
+            if (gameState.playerList[i].inRound != SessionManager.PlayerState.DISCONNECTED
                 && markerImageArray[i].sprite != null && markerImageArray[i].sprite.name != gameState.playerList[i].portraitName)
             {
                 markerImageArray[i].sprite = Resources.Load<Sprite>("Markers/" + gameState.playerList[i].portraitName);

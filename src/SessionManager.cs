@@ -559,7 +559,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         SendGameStateToRoom();
     }
 
-    private void PlayerInHole()
+    public void PlayerInHole()
     {
         ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
         table.Add("InHole", true);
