@@ -42,6 +42,10 @@ public class HoleManager : MonoBehaviour
             {
                 LoadHole(false);
             }
+            if (SingletonBehaviour<SessionUI>.InstanceExists())
+            {
+                PrefabSingletonBehaviour<SessionUI>.Instance.UpdateUI(session.GetGamestate());
+            }
         }
     }
 

@@ -340,7 +340,12 @@ public class PhotonManager : MonoBehaviour
             {
                 session.MasterOnRoomPropertiesChanged(changes);
             }
-            session.ClientOnRoomPropertiesChanged(changes);
+            // A joining player shows the game once the GameState seats it.
+            string json = (string)(changes.ContainsKey("GameState") ? changes["GameState"] : PhotonNetwork.room.CustomProperties["GameState"]);
+            if (JsonUtility.FromJson<GameState>(json).GetGameStatePlayerPos(PhotonNetwork.player.ID) != -1)
+            {
+                session.ClientOnRoomPropertiesChanged(changes);
+            }
         }
         GameManager game = GameManager.Instance;
         if (game == null)

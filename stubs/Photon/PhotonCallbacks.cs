@@ -134,7 +134,11 @@ public static partial class PhotonNetwork
                 break;
             case "roomProps":
                 Hashtable roomChanges = PhotonWire.DecodeTable(message["props"]);
-                PhotonWire.Merge(_Room.CustomProperties, roomChanges);
+                // The sender's cache took the change at once; its echo would overwrite what it set since.
+                if ((int)message["sender"] != _Player.ID)
+                {
+                    PhotonWire.Merge(_Room.CustomProperties, roomChanges);
+                }
                 SendCallback("OnPhotonCustomRoomPropertiesChanged", roomChanges);
                 break;
             case "playerProps":
@@ -142,7 +146,10 @@ public static partial class PhotonNetwork
                 if (target != null)
                 {
                     Hashtable playerChanges = PhotonWire.DecodeTable(message["props"]);
-                    PhotonWire.Merge(target.CustomProperties, playerChanges);
+                    if ((int)message["sender"] != _Player.ID)
+                    {
+                        PhotonWire.Merge(target.CustomProperties, playerChanges);
+                    }
                     SendCallback("OnPhotonPlayerPropertiesChanged", new object[] { target, playerChanges });
                 }
                 break;

@@ -168,7 +168,7 @@ public class PhotonRoomServer
                 if (client.Room != null)
                 {
                     Merge(client.Room.Props, message["props"].AsArray());
-                    Broadcast(client.Room, new JsonObject { ["op"] = "roomProps", ["props"] = message["props"].DeepClone() });
+                    Broadcast(client.Room, new JsonObject { ["op"] = "roomProps", ["sender"] = client.Actor, ["props"] = message["props"].DeepClone() });
                     PushRoomList();
                 }
                 break;
@@ -177,7 +177,7 @@ public class PhotonRoomServer
                 if (target != null)
                 {
                     Merge(target.Props, message["props"].AsArray());
-                    Broadcast(client.Room, new JsonObject { ["op"] = "playerProps", ["actor"] = target.Actor, ["props"] = message["props"].DeepClone() });
+                    Broadcast(client.Room, new JsonObject { ["op"] = "playerProps", ["sender"] = client.Actor, ["actor"] = target.Actor, ["props"] = message["props"].DeepClone() });
                 }
                 break;
             case "roomFlags":

@@ -149,7 +149,7 @@ namespace UnityEngine
     {
         static uint s0, s1, s2, s3;
 
-        static Random() { InitState(Environment.TickCount); }
+        static Random() { InitState(Environment.TickCount ^ Environment.ProcessId); }
 
         public static void InitState(int seed)
         {
