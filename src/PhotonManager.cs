@@ -341,8 +341,7 @@ public class PhotonManager : MonoBehaviour
                 session.MasterOnRoomPropertiesChanged(changes);
             }
             // A joining player shows the game once the GameState seats it.
-            string json = (string)(changes.ContainsKey("GameState") ? changes["GameState"] : PhotonNetwork.room.CustomProperties["GameState"]);
-            if (JsonUtility.FromJson<GameState>(json).GetGameStatePlayerPos(PhotonNetwork.player.ID) != -1)
+            if (JsonUtility.FromJson<GameState>((string)PhotonNetwork.room.CustomProperties["GameState"]).GetGameStatePlayerPos(PhotonNetwork.player.ID) != -1)
             {
                 session.ClientOnRoomPropertiesChanged(changes);
             }

@@ -151,7 +151,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
     {
         if (roomChanges.ContainsKey("GameState")) //might not be the case with ballpos changes
         {
-            DeserializeGameState((string)roomChanges["GameState"]);
+            DeserializeGameState((string)PhotonNetwork.room.CustomProperties["GameState"]);
         }
         else
         {

@@ -18,7 +18,8 @@ public static class Rig
     static int rooms;
 
     public static SessionManager Session => SessionManager.Instance;
-    public static GameState State => SessionManager.Instance.GetGamestate();
+    // The game as the room holds it, which every seat sees.
+    public static GameState State => JsonUtility.FromJson<GameState>((string)PhotonNetwork.room.CustomProperties["GameState"]);
     public static int Balance => WalletManager.Instance.GetCreditsBalance();
 
     // A fresh scene with the managers logged in to PlayFab; not yet in a room.
@@ -102,8 +103,10 @@ public static class Rig
         return Find<Text>(name).text;
     }
 
+    // As a player does: looks a moment (panels fade in), then clicks.
     public static void Click(string name)
     {
+        Frames(15);
         Button button = Scene.Named<Button>(name).First(b => b.gameObject.activeInHierarchy);
         Assert.True(button.interactable, name + " is not clickable");
         button.onClick.Invoke();
@@ -157,6 +160,13 @@ public sealed class Player : IDisposable
         return player;
     }
 
+    // As a player does: looks a moment (panels fade in), then clicks.
+    public void Click(string path)
+    {
+        Do("wait 0.5");
+        Do("click " + path);
+    }
+
     public void Do(string command)
     {
         process.StandardInput.WriteLine(command);
@@ -164,11 +174,28 @@ public sealed class Player : IDisposable
     }
 
     // Runs this process's frames until the other player has printed a line containing the text.
-    public string Expect(string text, double seconds = 30)
+    public string Expect(string text, int from = 0)
     {
         string found = null;
-        Rig.Until(() => (found = Lines().FirstOrDefault(l => l.Contains(text))) != null, seconds);
+        Rig.Until(() => (found = Lines().Skip(from).FirstOrDefault(l => l.Contains(text))) != null, 30);
         return found;
+    }
+
+    // Looks at the other player's screen until it shows the text.
+    public void Sees(string text, double seconds = 30)
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (true)
+        {
+            int seen = Lines().Count;
+            Do("screen");
+            Expect("--- end ---", seen);
+            if (Lines().Skip(seen).Any(l => l.Contains(text)))
+            {
+                return;
+            }
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "the other player never saw " + text);
+        }
     }
 
     public List<string> Lines()
@@ -181,6 +208,7 @@ public sealed class Player : IDisposable
 
     public void Dispose()
     {
+        File.AppendAllLines("/tmp/player.log", Lines());
         if (!process.HasExited)
         {
             process.Kill();

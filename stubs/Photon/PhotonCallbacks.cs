@@ -134,11 +134,7 @@ public static partial class PhotonNetwork
                 break;
             case "roomProps":
                 Hashtable roomChanges = PhotonWire.DecodeTable(message["props"]);
-                // The sender's cache took the change at once; its echo would overwrite what it set since.
-                if ((int)message["sender"] != _Player.ID)
-                {
-                    PhotonWire.Merge(_Room.CustomProperties, roomChanges);
-                }
+                PhotonWire.Merge(_Room.CustomProperties, roomChanges);
                 SendCallback("OnPhotonCustomRoomPropertiesChanged", roomChanges);
                 break;
             case "playerProps":
@@ -146,10 +142,7 @@ public static partial class PhotonNetwork
                 if (target != null)
                 {
                     Hashtable playerChanges = PhotonWire.DecodeTable(message["props"]);
-                    if ((int)message["sender"] != _Player.ID)
-                    {
-                        PhotonWire.Merge(target.CustomProperties, playerChanges);
-                    }
+                    PhotonWire.Merge(target.CustomProperties, playerChanges);
                     SendCallback("OnPhotonPlayerPropertiesChanged", new object[] { target, playerChanges });
                 }
                 break;

@@ -244,6 +244,7 @@ public static partial class PhotonNetwork
         if (target == _Room && _Conn != null)
         {
             Send(new JsonObject { ["op"] = "roomProps", ["props"] = PhotonWire.EncodeTable(changes) });
+            SendCallback("OnPhotonCustomRoomPropertiesChanged", changes);
         }
     }
 
@@ -260,6 +261,7 @@ public static partial class PhotonNetwork
         if (_Room != null && _Conn != null && PhotonPlayer.Find(target.ID) == target)
         {
             Send(new JsonObject { ["op"] = "playerProps", ["actor"] = target.ID, ["props"] = PhotonWire.EncodeTable(changes) });
+            SendCallback("OnPhotonPlayerPropertiesChanged", new object[] { target, changes });
         }
     }
 

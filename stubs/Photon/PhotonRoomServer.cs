@@ -168,7 +168,7 @@ public class PhotonRoomServer
                 if (client.Room != null)
                 {
                     Merge(client.Room.Props, message["props"].AsArray());
-                    Broadcast(client.Room, new JsonObject { ["op"] = "roomProps", ["sender"] = client.Actor, ["props"] = message["props"].DeepClone() });
+                    BroadcastToOthers(client, new JsonObject { ["op"] = "roomProps", ["props"] = message["props"].DeepClone() });
                     PushRoomList();
                 }
                 break;
@@ -177,7 +177,7 @@ public class PhotonRoomServer
                 if (target != null)
                 {
                     Merge(target.Props, message["props"].AsArray());
-                    Broadcast(client.Room, new JsonObject { ["op"] = "playerProps", ["sender"] = client.Actor, ["actor"] = target.Actor, ["props"] = message["props"].DeepClone() });
+                    BroadcastToOthers(client, new JsonObject { ["op"] = "playerProps", ["actor"] = target.Actor, ["props"] = message["props"].DeepClone() });
                 }
                 break;
             case "roomFlags":
@@ -381,6 +381,18 @@ public class PhotonRoomServer
         foreach (Client actor in room.Actors)
         {
             actor.Conn.Send(message);
+        }
+    }
+
+    // The sender has already taken the change and called its callbacks.
+    void BroadcastToOthers(Client sender, JsonObject message)
+    {
+        foreach (Client actor in sender.Room.Actors)
+        {
+            if (actor != sender)
+            {
+                actor.Conn.Send(message);
+            }
         }
     }
 

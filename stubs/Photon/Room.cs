@@ -148,7 +148,8 @@ public class Room : RoomInfo
         set { IsVisible = value; }
     }
 
-    // The caller's cache changes at once; the server merges the change and sends it to every client in the room.
+    // As in PUN Classic, the caller's cache changes and its callbacks run at once; the server merges the change and sends it
+    // to the other clients in the room.
     public void SetCustomProperties(Hashtable propertiesToSet)
     {
         Hashtable changes = PhotonWire.NormalizeTable(propertiesToSet);
