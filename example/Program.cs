@@ -138,6 +138,8 @@ public static class Example
         register.SetActive(false);
         if (table) Scene.BuildTable();
         else Scene.BuildSession();
+        // The player's hands act from the next frame, once the built objects have started, as after a scene load.
+        busyUntil = Math.Max(busyUntil, now + FrameTime / 2);
     }
 
     internal static void OnRoomFailed(object[] codeAndMessage)

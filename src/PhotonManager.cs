@@ -363,9 +363,10 @@ public class PhotonManager : MonoBehaviour
         {
             game.UpdatePot();
         }
+        // A hole's winnings; the master's reset to zero when a new hole starts is no hole over.
         for (int seat = 1; seat <= MaxSeats; seat++)
         {
-            if (changes.ContainsKey("_Outcome" + seat))
+            if (changes.ContainsKey("_Outcome" + seat) && Convert.ToInt32(changes["_Outcome" + seat]) != 0)
             {
                 game.ReportHoleResolution();
                 break;

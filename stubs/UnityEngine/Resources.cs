@@ -28,7 +28,8 @@ namespace UnityEngine
         {
             if (registered.TryGetValue(path, out var asset) && asset != null && systemTypeInstance.IsInstanceOfType(asset)) return asset;
             if (loaded.TryGetValue((path, systemTypeInstance), out asset)) return asset;
-            asset = LoadText(path, systemTypeInstance) ?? Placeholder(path, systemTypeInstance);
+            // An untyped load finds the art whatever its kind, as Unity's does: a blank texture.
+            asset = LoadText(path, systemTypeInstance) ?? Placeholder(path, systemTypeInstance == typeof(Object) ? typeof(Texture) : systemTypeInstance);
             if (asset != null) loaded[(path, systemTypeInstance)] = asset;
             return asset;
         }

@@ -1,0 +1,281 @@
+// The older table's jobs (T1 to T7) through GameManager as the program builds it, and the rules they rest on.
+using System;
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using Xunit;
+
+public class TableTests
+{
+    static GameManager Table => GameManager.Instance;
+
+    // Sets room keys as the server would (the table's own phase advance only logs).
+    static void SetRoom(params object[] pairs)
+    {
+        ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
+        for (int i = 0; i < pairs.Length; i += 2)
+        {
+            table.Add(pairs[i], pairs[i + 1]);
+        }
+        PhotonNetwork.room.SetCustomProperties(table);
+    }
+
+    // The room moves to a phase and this table has acted on it.
+    static void Phase(string phase, params object[] more)
+    {
+        SetRoom(new object[] { "_CurrentPhase", phase }.Concat(more).ToArray());
+        Rig.Until(() => Table._ServerPhase.ToString() == phase && !Table._IsActionNecessary);
+    }
+
+    static string Prop(PhotonPlayer player, string key) => Convert.ToString(player.CustomProperties[key]);
+
+    static Player Join(string room, string name)
+    {
+        Player player = new Player("--name", name, "--join", room, "--table");
+        player.Expect("* In room");
+        return player;
+    }
+
+    // Ann's table with the others seated; everyone has readied for the hole and Ann has locked the room.
+    static Player[] Seated(int ante = 20, params string[] others)
+    {
+        string room = Rig.Create("Ann", ante, table: true);
+        Player[] players = others.DefaultIfEmpty("Bob").Select(n => Join(room, n)).ToArray();
+        Phase("NEW");
+        foreach (Player p in players)
+        {
+            p.Expect("_CurrentPhase=NEW");
+            p.Do("click _NewButton");
+        }
+        Rig.Until(() => PhotonNetwork.playerList.Count(p => Prop(p, "_IsInRound") == "True") == players.Length);
+        Rig.Click("_NewButton");
+        Rig.Click("_LockRoomButton");
+        // The master has seen everyone ready when it clears the last outcomes.
+        Rig.Until(() => PhotonNetwork.room.CustomProperties["_Outcome1"] != null);
+        return players;
+    }
+
+    [Fact]
+    public void T1_TableReportsEachSeatEverySecond()
+    {
+        string room = Rig.Create("Ann", 20, table: true);
+        using (Player bob = Join(room, "Bob"))
+        {
+            Rig.Until(() => Rig.TextOf("_PlayerName1") == "Bob" && Rig.TextOf("_PlayerPosition1") == "Bob has joined the room.");
+            Assert.Equal("Ann", Rig.TextOf("_PlayerName0"));
+            Assert.Equal(Rig.Balance.ToString("N0"), Rig.TextOf("_PlayerBank0"));
+            Assert.Contains(",", Rig.TextOf("_PlayerBank1"));
+            SetRoom("_CurrentDealer", 2);
+            Rig.Until(() => Rig.Shown("_PlayerDealer1"));
+            Assert.False(Rig.Shown("_PlayerDealer0"));
+            Host.RunFor(5);
+            Assert.Equal("Tee\n", Rig.TextOf("_PlayerPosition1"));
+        }
+    }
+
+    [Fact]
+    public void T2_NewHoleWaitsForPlayersThenLocksTheRoom()
+    {
+        string room = Rig.Create("Ann", 20, table: true);
+        Phase("NEW");
+        Rig.Frames(31);
+        Assert.Equal("Waiting for Players", Rig.TextOf("_PanelTextNew"));
+        Assert.False(Rig.Shown("_NewButton"));
+        using (Player bob = new Player("--name", "Bob", "--join", room, "--table"))
+        {
+            // Bob clicks New as soon as his table shows.
+            bob.Do("click _NewButton");
+            Rig.Until(() => Rig.TextOf("_PanelTextNew") == "Ante Up & Tee Off" && Rig.Shown("_NewButton"));
+            Rig.Click("_NewButton");
+            Assert.False(Rig.Shown("_NewButton"));
+            Rig.Click("_LockRoomButton");
+            Assert.False(PhotonNetwork.room.IsOpen);
+            Assert.True(Table._IsInRound);
+            Rig.Until(() => Rig.TextOf("_PlayerAction0") == "READY" && Rig.TextOf("_PlayerAction1") == "READY");
+            // Everyone is ready: the master clears the last outcomes, which is no hole over.
+            Rig.Until(() => PhotonNetwork.room.CustomProperties["_Outcome1"] != null);
+            Rig.Frames(3);
+            Assert.False(Rig.Shown("_PanelAlert"));
+        }
+    }
+
+    [Fact]
+    public void T3_TableActsOnEachPhase()
+    {
+        using (Player bob = Seated()[0])
+        {
+            int bank = Rig.Balance;
+            Phase("ANTE");
+            Assert.Equal("Ante: 20", Rig.TextOf("_PanelTextAnte"));
+            Assert.Equal(bank - 20, Rig.Balance);
+            Rig.Until(() => Rig.TextOf("_PlayerAction0") == "ANTE");
+            Phase("BET", "_CurrentPlayer", 1, "_RequiredBet", 40);
+            Assert.True(Rig.Shown("_PanelAction"));
+            Assert.Equal("Call", Rig.TextOf("_PanelTextCall"));
+            Rig.Click("Call");
+            Assert.Equal(bank - 60, Rig.Balance);
+            Phase("SWING");
+            Assert.True(Find("GolferCamera").enabled);
+            Host.RunFor(2);
+            Near(Vector3.zero, Table._PanelPosition.transform.localPosition);
+        }
+    }
+
+    [Fact]
+    public void T4_HoleOverPaysTheLastPlayerLeft()
+    {
+        using (Player bob = Seated()[0])
+        {
+            FB.LogInWithReadPermissions();
+            Phase("BET", "_CurrentPlayer", 2);
+            bob.Expect("I am going to bet now.");
+            bob.Do("click Fold");
+            Rig.Until(() => Prop(PhotonNetwork.otherPlayers[0], "_CurrentAction") == "FOLD");
+            int bank = Rig.Balance;
+            SetRoom("_CurrentPhase", "RESOLVE", "_CurrentPot", 40);
+            Rig.Until(() => Rig.Balance == bank + 40);
+            Assert.Equal("Hole Over", Rig.TextOf("_AlertTitle"));
+            Assert.Equal("WINNER! You have won the hole: 40", Rig.TextOf("_AlertText"));
+            Rig.Click("_FBShareButtonObject");
+            Assert.Equal("I just won 40 in chips! Come join me", FB.LastShare.ContentDescription);
+            bob.Do("screen");
+            bob.Expect("_AlertText: LOSS! You have lost: your ante | Ann won 40");
+            Assert.Equal(bank + 40, Rig.Balance);
+        }
+    }
+
+    [Fact]
+    public void T5_DraggedBallSpinsThenTheGolferSwings()
+    {
+        using (Player bob = Seated()[0])
+        {
+            ManipulateBall ball = Table._Ball;
+            Quaternion rest = ball.transform.rotation;
+            Drag(ball);
+            Assert.True(Same(rest, ball.transform.rotation));
+            Phase("SWING");
+            Drag(ball);
+            Assert.False(Same(rest, ball.transform.rotation));
+            Rig.Until(() => Table._GolferManager._IsSwinging);
+            Host.RunFor(3);
+            Assert.True(Same(rest, ball.transform.rotation));
+            Rig.Until(() => Rig.TextOf("_PlayerPosition0").Contains("Green Chance: "));
+        }
+    }
+
+    [Fact]
+    public void T6_OverviewCamerasAndDebugKeys()
+    {
+        Rig.Create("Ann", 20, table: true);
+        GameObject.Find("Table").SendMessage("TeeBallTest");
+        Rig.Frames(2);
+        Assert.True(Find("Hole1-Overview-Camera").enabled);
+        Assert.Equal("Cam-H1", Table._OverviewRenderer.texture.name);
+        Vector3 tee = GameObject.Find("H1-Tee").transform.position;
+        Vector3 marker = GameObject.Find("Marker_tee").transform.position;
+        Assert.Equal((tee.x, 15f, tee.z), (marker.x, marker.y, marker.z));
+        Assert.True(Rig.Shown("_PanelOverview"));
+        GameObject.Find("Table").SendMessage("TeeBallGreen");
+        Assert.True(Find("Hole1-Camera").enabled);
+        Rig.Click("Overview");
+        Assert.True(Find("Hole1-Overview-Camera-Green").enabled);
+        Table._Debug = true;
+        Host.PressKey(KeyCode.RightBracket);
+        Rig.Frames(1);
+        Assert.Equal("Cam-H1", Table._OverviewRenderer.texture.name);
+        Assert.False(Rig.Shown("_PanelChat"));
+        Rig.Click("ChatToggle");
+        Assert.True(Rig.Shown("_PanelChat"));
+    }
+
+    [Fact]
+    public void T6_LeaverAndTimeOutPassTheTurn()
+    {
+        Player[] others = Seated(20, "Bob", "Cid");
+        try
+        {
+            Phase("BET", "_CurrentPlayer", 3);
+            others[1].Do("quit");
+            Rig.Until(() => Table._CurrentPlayer == 1 && Rig.Shown("_PanelAction"));
+            Assert.Equal("Check", Rig.TextOf("_PanelTextCall"));
+            Rig.Later(PhotonRoundTimer.Instance._RoundSeconds);
+            Assert.Equal("FOLD", Prop(PhotonNetwork.player, "_CurrentAction"));
+        }
+        finally
+        {
+            Array.ForEach(others, p => p.Dispose());
+        }
+    }
+
+    [Fact]
+    public void T7_PanelRecordsPositionsAndTweens()
+    {
+        Host.Reset();
+        Scene.Add<UnityEngine.UI.CanvasScaler>(Scene.Obj("Canvas"));
+        MovePanel panel = Scene.Add<MovePanel>(Scene.Obj("Panel"));
+        panel.transform.localPosition = new Vector3(5, 6, 0);
+        panel.SetOn();
+        panel.transform.localPosition = new Vector3(300, 0, 0);
+        panel.SetOff();
+        panel.MoveOff();
+        Assert.False(panel.gameObject.activeSelf);
+        panel.MoveOnEditor();
+        Assert.True(panel.gameObject.activeSelf);
+        Near(new Vector3(5, 6, 0), panel.transform.localPosition);
+        panel.TweenOff();
+        Host.RunFor(1);
+        Assert.InRange(panel.transform.localPosition.x, 100f, 299f);
+        Host.RunFor(1);
+        Near(new Vector3(300, 0, 0), panel.transform.localPosition);
+        panel.TweenOn();
+        Host.RunFor(2);
+        Near(new Vector3(5, 6, 0), panel.transform.localPosition);
+    }
+
+    // ---- the rules and error paths the jobs rest on ----
+
+    [Fact]
+    public void AnteNobodyCanAffordRemovesThePlayer()
+    {
+        using (Player bob = Seated(5000)[0])
+        {
+            SetRoom("_CurrentPhase", "ANTE");
+            Rig.Until(() => !PhotonNetwork.inRoom);
+            Assert.Equal("Game Over", Rig.TextOf("_AlertTitle"));
+            Assert.StartsWith("You cannot afford to ante.", Rig.TextOf("_AlertText"));
+        }
+    }
+
+    [Fact]
+    public void AllInWinnerInASharedHoleTakesAtMostBetPlusAnte()
+    {
+        using (Player bob = Seated()[0])
+        {
+            GolfGame.Instance._IsInHole = true;
+            PhotonNetwork.otherPlayers[0].SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "_IsInHole", "True" }, { "_IsAllIn", "True" }, { "_CurrentBet", "10" } });
+            SetRoom("_CurrentPhase", "RESOLVE", "_CurrentPot", 100);
+            Rig.Until(() => PhotonNetwork.room.CustomProperties["_Outcome2"] is int won && won > 0);
+            Assert.Equal(70, PhotonNetwork.room.CustomProperties["_Outcome1"]);
+            Assert.Equal(30, PhotonNetwork.room.CustomProperties["_Outcome2"]);
+            Rig.Until(() => Rig.TextOf("_AlertText") == "WINNER! You have won a share of the hole: 70");
+        }
+    }
+
+    static Camera Find(string name) => GameObject.Find(name).GetComponent<Camera>();
+
+    static void Near(Vector3 expected, Vector3 actual) => Assert.True((expected - actual).magnitude < 0.01f, expected + " != " + actual);
+
+    static bool Same(Quaternion a, Quaternion b) => Math.Abs(a.x - b.x) + Math.Abs(a.y - b.y) + Math.Abs(a.z - b.z) + Math.Abs(a.w - b.w) < 1e-4;
+
+    // Presses on the ball, moves the mouse for half a second and lets go.
+    static void Drag(ManipulateBall ball)
+    {
+        Host.MouseDown(ball.gameObject);
+        Host.SetMouseButton(0, true);
+        Host.SetAxis("Mouse X", 1);
+        Host.RunFor(0.5f);
+        Host.SetMouseButton(0, false);
+        Host.SetAxis("Mouse X", 0);
+        Host.RunFor(0.1f);
+    }
+}
