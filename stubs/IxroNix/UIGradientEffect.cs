@@ -21,11 +21,5 @@ namespace IxroNix
             get { return toColor; }
             set { toColor = value; }
         }
-
-        /// <summary>The colour at a height of the graphic: 0 is FromColor, 1 is ToColor.</summary>
-        public Color Evaluate(float t)
-        {
-            return Color.Lerp(fromColor, toColor, t);
-        }
     }
 }

@@ -81,11 +81,6 @@ public static partial class PhotonNetwork
         get { return _Room == null ? new PhotonPlayer[0] : _Room.Players.Values.Where(p => !p.IsLocal).ToArray(); }
     }
 
-    public static PhotonPlayer masterClient
-    {
-        get { return _Room == null ? null : PhotonPlayer.Find(_Room.MasterClientId); }
-    }
-
     public static bool isMasterClient
     {
         get { return _Room != null && _Room.MasterClientId == _Player.ID; }

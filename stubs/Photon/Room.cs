@@ -62,12 +62,6 @@ public class RoomInfo
         get { return PlayerCount; }
     }
 
-    [Obsolete("Use MaxPlayers")]
-    public int maxPlayers
-    {
-        get { return MaxPlayers; }
-    }
-
     [Obsolete("Use IsOpen")]
     public bool open
     {

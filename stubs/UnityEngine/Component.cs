@@ -62,6 +62,5 @@ namespace UnityEngine
             set { if (enabledFlag == value) return; enabledFlag = value; Refresh(); }
         }
 
-        public bool isActiveAndEnabled => enabledFlag && gameObject.activeInHierarchy;
     }
 }

@@ -28,7 +28,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) { if (routine != null && routine.owner == this) Coroutines.Finish(routine); }
         public void StopCoroutine(IEnumerator routine) => Coroutines.StopWhere(this, c => c.routine == routine);
         public void StopCoroutine(string methodName) => Coroutines.StopWhere(this, c => c.methodName == methodName);
-        public void StopAllCoroutines() => Coroutines.StopAll(this);
 
         public static void print(object message) => Debug.Log(message);
     }

@@ -5,7 +5,6 @@ namespace UnityEngine
     {
         internal static double now;
         public static float time => (float)now;
-        public static double timeAsDouble => now;
         public static float deltaTime { get; internal set; }
         public static int frameCount { get; internal set; }
     }

@@ -43,8 +43,6 @@ namespace UnityEngine.UI
         float min, max = 1f, current;
 
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-        public float minValue { get => min; set { if (min == value) return; min = value; Set(current); } }
-        public float maxValue { get => max; set { if (max == value) return; max = value; Set(current); } }
         public float value { get => current; set => Set(value); }
 
         public float normalizedValue
