@@ -6,7 +6,6 @@ public class BallManager : MonoBehaviour
     public GameObject _BallHolder;
     public bool _IsHoleCamera;
     public bool _IsBallOnGreen;
-    public bool _IsFlying;
     public float _FlightTime = 1.5f;
     private Coroutine flight;
 
@@ -69,12 +68,10 @@ public class BallManager : MonoBehaviour
             StopCoroutine(flight);
             flight = null;
         }
-        _IsFlying = false;
     }
 
     private IEnumerator Fly(int hole, Vector3 target)
     {
-        _IsFlying = true;
         Vector3 start = _BallHolder.transform.position;
         float distance = CourseManager.FlatDistance(start, target);
         // A putt rolls along the green; other shots arc.
@@ -90,7 +87,6 @@ public class BallManager : MonoBehaviour
             yield return null;
         }
         _BallHolder.transform.position = target;
-        _IsFlying = false;
         flight = null;
         BallLanded(hole, target);
     }

@@ -184,18 +184,18 @@ public class GolfGame : MonoBehaviour
     }
 
     /// <summary>Percent chance of reaching the green from a distance in yards; the rough plays 30 yards longer.</summary>
-    public static float GreenChance(float yards, bool rough)
+    private static float GreenChance(float yards, bool rough)
     {
         float effective = yards + (rough ? 30f : 0f);
         return 95f / (1f + (float)System.Math.Exp((effective - 200f) / 30f));
     }
 
-    public static float HoleOutChance(float yards, bool rough)
+    private static float HoleOutChance(float yards, bool rough)
     {
         return GreenChance(yards, rough) * 0.25f * (float)System.Math.Exp(-yards / 25f);
     }
 
-    public static float PuttChance(float feet)
+    private static float PuttChance(float feet)
     {
         return Mathf.Min(98f, 98f * (float)System.Math.Exp(-(feet - 1f) / 12f));
     }
@@ -326,11 +326,6 @@ public class GolfGame : MonoBehaviour
         if (long.TryParse(number, NumberStyles.Integer, CultureInfo.InvariantCulture, out whole))
         {
             return whole.ToString("N0", CultureInfo.InvariantCulture);
-        }
-        double value;
-        if (double.TryParse(number, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
-        {
-            return value.ToString("#,0.##", CultureInfo.InvariantCulture);
         }
         return number;
     }

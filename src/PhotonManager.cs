@@ -13,8 +13,15 @@ public class PhotonManager : MonoBehaviour
 
     public string _GameVersion = "1.0";
     public bool _UpdateCustomPlayer;
-    public int _MyRoomID;
-    public bool _IsMasterClient;
+    public int _MyRoomID
+    {
+        get { return PhotonNetwork.inRoom ? PhotonNetwork.player.ID : 0; }
+    }
+
+    public bool _IsMasterClient
+    {
+        get { return PhotonNetwork.isMasterClient; }
+    }
     public LobbyRoomController _RoomEntryTemplate;
     List<LobbyRoomController> _RoomEntries = new List<LobbyRoomController>();
 
@@ -39,7 +46,6 @@ public class PhotonManager : MonoBehaviour
 
     void Update()
     {
-        RefreshRoomState();
         if (_UpdateCustomPlayer)
         {
             _UpdateCustomPlayer = false;
@@ -225,12 +231,6 @@ public class PhotonManager : MonoBehaviour
         return null;
     }
 
-    void RefreshRoomState()
-    {
-        _MyRoomID = PhotonNetwork.inRoom ? PhotonNetwork.player.ID : 0;
-        _IsMasterClient = PhotonNetwork.isMasterClient;
-    }
-
     void OnConnectedToMaster()
     {
         PhotonNetwork.JoinLobby();
@@ -238,7 +238,6 @@ public class PhotonManager : MonoBehaviour
 
     void OnJoinedRoom()
     {
-        RefreshRoomState();
         Debug.Log("Joined room " + PhotonNetwork.room.Name + " as player " + _MyRoomID);
         ExitGames.Client.Photon.Hashtable table = CustomPlayerTable();
         table.Add("Name", PlayerManager.Instance._Name);
@@ -256,11 +255,6 @@ public class PhotonManager : MonoBehaviour
     void OnPhotonJoinRoomFailed(object[] codeAndMessage)
     {
         Debug.LogWarning("Joining the room failed: " + codeAndMessage[1]);
-    }
-
-    void OnLeftRoom()
-    {
-        RefreshRoomState();
     }
 
     void OnPhotonPlayerConnected(PhotonPlayer player)
@@ -305,7 +299,6 @@ public class PhotonManager : MonoBehaviour
 
     void OnMasterClientSwitched(PhotonPlayer newMaster)
     {
-        RefreshRoomState();
         Debug.Log("Player " + newMaster.ID + " is the master now");
         SessionManager session = Session();
         if (newMaster.IsLocal && session != null)

@@ -16,7 +16,6 @@ public class PlayFabManager : MonoBehaviour
     private static string _ProcessPlayerId;
 
     public string _CustomId;
-    public string _PlayFabId;
 
     public static PlayFabManager Instance
     {
@@ -55,7 +54,6 @@ public class PlayFabManager : MonoBehaviour
         PlayFabClientAPI.LoginWithCustomID(request,
             (result) =>
             {
-                _PlayFabId = result.PlayFabId;
                 Debug.Log("PlayFab logged in as " + _CustomId + " (" + result.PlayFabId + (result.NewlyCreated ? ", new account)" : ")"));
                 RefreshWallet();
             },

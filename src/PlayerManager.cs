@@ -4,7 +4,7 @@ using System.Globalization;
 
 /// <summary>
 /// The local player: name and marker from prefs, the bank (through WalletManager) and the play counts,
-/// which are kept in prefs and sent to PlayFab user data.
+/// which are sent to PlayFab user data.
 /// </summary>
 public class PlayerManager : SingletonBehaviour<PlayerManager>
 {
@@ -27,16 +27,8 @@ public class PlayerManager : SingletonBehaviour<PlayerManager>
 
     public void LoadPlayer()
     {
-        _Name = PlayerPrefs.HasKey("_PlayerName") ? PlayerPrefs.GetString("_PlayerName") : DefaultName;
-        _Marker = PlayerPrefs.HasKey("_PlayerMarker") ? PlayerPrefs.GetString("_PlayerMarker") : DefaultMarker;
-        if (PlayerPrefs.HasKey("_PlayerZip"))
-        {
-            defaultZipcode = PlayerPrefs.GetString("_PlayerZip");
-        }
-        _BallsHit = PlayerPrefs.GetInt("_PlayerBallsHit");
-        _SwingSeconds = PlayerPrefs.GetFloat("_PlayerSwingSeconds");
-        _HolesWon = PlayerPrefs.GetInt("_PlayerHolesWon");
-        _HolesFinished = PlayerPrefs.GetInt("_PlayerHolesFinished");
+        _Name = PlayerPrefs.GetString("_PlayerName", DefaultName);
+        _Marker = PlayerPrefs.GetString("_PlayerMarker", DefaultMarker);
         Debug.Log("Player " + _Name + " (" + _Marker + ") loaded");
     }
 
@@ -52,22 +44,18 @@ public class PlayerManager : SingletonBehaviour<PlayerManager>
     {
         _BallsHit++;
         _SwingSeconds += (float)elapsed;
-        PlayerPrefs.SetInt("_PlayerBallsHit", _BallsHit);
-        PlayerPrefs.SetFloat("_PlayerSwingSeconds", _SwingSeconds);
         SendStats("ballsHit", _BallsHit.ToString(), "swingSeconds", _SwingSeconds.ToString("0.###", CultureInfo.InvariantCulture));
     }
 
     public void IncrementHolesWon()
     {
         _HolesWon++;
-        PlayerPrefs.SetInt("_PlayerHolesWon", _HolesWon);
         SendStats("holesWon", _HolesWon.ToString());
     }
 
     public void IncrementHolesFinished()
     {
         _HolesFinished++;
-        PlayerPrefs.SetInt("_PlayerHolesFinished", _HolesFinished);
         SendStats("holesFinished", _HolesFinished.ToString());
     }
 

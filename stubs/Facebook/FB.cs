@@ -11,7 +11,6 @@ namespace Facebook.Unity
     {
         string Error { get; }
         bool Cancelled { get; }
-        string RawResult { get; }
     }
 
     public interface ILoginResult : IResult
@@ -43,7 +42,6 @@ namespace Facebook.Unity
         {
             public string Error { get; set; }
             public bool Cancelled { get; set; }
-            public string RawResult { get; set; }
             public string PostId { get; set; }
         }
 
@@ -86,7 +84,7 @@ namespace Facebook.Unity
                 IsLoggedIn = true;
                 if (callback != null)
                 {
-                    callback(new Result { RawResult = "{\"granted_permissions\":\"" + string.Join(",", permissions ?? new string[0]) + "\"}" });
+                    callback(new Result());
                 }
             });
         }
@@ -106,7 +104,7 @@ namespace Facebook.Unity
             {
                 if (callback != null)
                 {
-                    callback(new Result { PostId = postId, RawResult = "{\"postId\":\"" + postId + "\"}" });
+                    callback(new Result { PostId = postId });
                 }
             });
         }

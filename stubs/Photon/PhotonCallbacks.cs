@@ -86,8 +86,7 @@ public static partial class PhotonNetwork
     static void OnJoined(JsonObject message)
     {
         JsonNode r = message["room"];
-        string[] lobbyKeys = r["lobbyKeys"].AsArray().Select(k => (string)k).ToArray();
-        Room joined = new Room((string)r["name"], (int)r["max"], (bool)r["open"], (bool)r["visible"], PhotonWire.DecodeTable(r["props"]), lobbyKeys);
+        Room joined = new Room((string)r["name"], (int)r["max"], (bool)r["open"], (bool)r["visible"], PhotonWire.DecodeTable(r["props"]));
         joined.MasterClientId = (int)message["master"];
         _Player.ID = (int)message["actor"];
         joined.Players[_Player.ID] = _Player;

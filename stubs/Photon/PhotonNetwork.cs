@@ -33,8 +33,6 @@ public static partial class PhotonNetwork
         Host.Resetting += ResetState;
     }
 
-    public static string gameVersion { get; private set; }
-
     // ROOM_SERVER ("host:port"), else 127.0.0.1:5055.
     public static string ServerAddress
     {
@@ -100,7 +98,6 @@ public static partial class PhotonNetwork
             Debug.LogWarning("ConnectUsingSettings: already connected or connecting.");
             return false;
         }
-        gameVersion = version;
         string address = ServerAddress;
         TcpClient client;
         try

@@ -44,18 +44,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>
         get { return CustomProperties; }
     }
 
-    [Obsolete("Use IsMasterClient")]
-    public bool isMasterClient
-    {
-        get { return IsMasterClient; }
-    }
-
-    [Obsolete("Use IsLocal")]
-    public bool isLocal
-    {
-        get { return IsLocal; }
-    }
-
     // Works on any player of the room (the master sets other players' props too). The caller's cache changes and its
     // callbacks run at once, the other clients get it from the server;
     // outside a room only the local player's cache changes, and it is sent on joining.

@@ -287,8 +287,7 @@ public class PhotonRoomServer
                 ["max"] = room.MaxPlayers,
                 ["open"] = room.Open,
                 ["visible"] = room.Visible,
-                ["props"] = Table(room.Props, null),
-                ["lobbyKeys"] = new JsonArray(room.LobbyKeys.Select(k => (JsonNode)k).ToArray())
+                ["props"] = Table(room.Props, null)
             }
         });
         foreach (Client other in room.Actors.Where(a => a != client))

@@ -89,18 +89,15 @@ public class Room : RoomInfo
 {
     internal readonly SortedDictionary<int, PhotonPlayer> Players = new SortedDictionary<int, PhotonPlayer>();
 
-    internal Room(string roomName, int max, bool isOpen, bool isVisible, Hashtable properties, string[] lobbyKeys) : base(roomName)
+    internal Room(string roomName, int max, bool isOpen, bool isVisible, Hashtable properties) : base(roomName)
     {
         maxPlayersField = max;
         openField = isOpen;
         visibleField = isVisible;
         customPropertiesField = properties;
-        PropertiesListedInLobby = lobbyKeys;
     }
 
     public int MasterClientId { get; internal set; }
-
-    public string[] PropertiesListedInLobby { get; private set; }
 
     public override int PlayerCount
     {

@@ -5,15 +5,10 @@ namespace UnityEngine
 {
     public static class PlayerPrefs
     {
-        static readonly Dictionary<string, object> values = new Dictionary<string, object>();
+        static readonly Dictionary<string, string> values = new Dictionary<string, string>();
 
         public static void SetString(string key, string value) => values[key] = value ?? "";
-        public static void SetInt(string key, int value) => values[key] = value;
-        public static void SetFloat(string key, float value) => values[key] = value;
-        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
-        public static int GetInt(string key, int defaultValue = 0) => values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => values.TryGetValue(key, out var v) && v is float f ? f : defaultValue;
-        public static bool HasKey(string key) => values.ContainsKey(key);
+        public static string GetString(string key, string defaultValue = "") => values.TryGetValue(key, out var v) ? v : defaultValue;
         public static void DeleteAll() => values.Clear();
     }
 }

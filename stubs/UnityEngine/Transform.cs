@@ -51,7 +51,7 @@ namespace UnityEngine
             newParent?.children.Add(this);
         }
 
-        internal virtual void CopyTo(Transform other)
+        internal void CopyTo(Transform other)
         {
             other.localPosition = localPosition;
             other.localRotation = localRotation;
@@ -86,18 +86,10 @@ namespace UnityEngine
 
     public sealed class RectTransform : Transform
     {
-        public Vector2 sizeDelta { get; set; }
-
         public Vector2 anchoredPosition
         {
             get => localPosition;
             set => localPosition = new Vector3(value.x, value.y, localPosition.z);
-        }
-
-        internal override void CopyTo(Transform other)
-        {
-            base.CopyTo(other);
-            ((RectTransform)other).sizeDelta = sizeDelta;
         }
     }
 }
