@@ -34,7 +34,6 @@ public static class Rig
         }
         Environment.SetEnvironmentVariable("ROOM_SERVER", server.Address);
         Environment.SetEnvironmentVariable("PLAYFAB_STORE", Path.Combine(Path.GetTempPath(), "rig-" + Guid.NewGuid() + ".json"));
-        PlayFab.PlayFabService.StorePath = null;
         Scene.BuildManagers(name, "Marker_" + name);
         Scene.BuildWorld();
         Until(() => PlayFab.PlayFabClientAPI.IsClientLoggedIn() && Balance > 0);
@@ -208,7 +207,6 @@ public sealed class Player : IDisposable
 
     public void Dispose()
     {
-        File.AppendAllLines("/tmp/player.log", Lines());
         if (!process.HasExited)
         {
             process.Kill();

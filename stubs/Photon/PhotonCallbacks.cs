@@ -148,13 +148,6 @@ public static partial class PhotonNetwork
             case "roomFlags":
                 _Room.SetFlags((bool)message["open"], (bool)message["visible"]);
                 break;
-            case "nick":
-                PhotonPlayer renamed = PhotonPlayer.Find((int)message["actor"]);
-                if (renamed != null)
-                {
-                    renamed.SetNickFromServer((string)message["nick"]);
-                }
-                break;
             case "event":
                 EventCallback handlers = OnEventCall;
                 if (handlers != null)
@@ -167,7 +160,7 @@ public static partial class PhotonNetwork
 
     static PhotonPlayer NewRemotePlayer(JsonNode actor)
     {
-        PhotonPlayer remote = new PhotonPlayer(false, (int)actor["id"], (string)actor["nick"]);
+        PhotonPlayer remote = new PhotonPlayer(false, (int)actor["id"]);
         remote.CustomProperties = PhotonWire.DecodeTable(actor["props"]);
         return remote;
     }

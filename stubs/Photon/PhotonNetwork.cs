@@ -24,7 +24,7 @@ public static partial class PhotonNetwork
     static bool _Connected;
     static bool _InsideLobby;
     static Room _Room;
-    static PhotonPlayer _Player = new PhotonPlayer(true, -1, string.Empty);
+    static PhotonPlayer _Player = new PhotonPlayer(true, -1);
     static RoomInfo[] _RoomList = new RoomInfo[0];
     static double _Epoch = PhotonWire.UnixSeconds();
 
@@ -168,8 +168,7 @@ public static partial class PhotonNetwork
             ["visible"] = options.IsVisible,
             ["props"] = PhotonWire.EncodeTable(PhotonWire.NormalizeTable(options.CustomRoomProperties)),
             ["lobbyKeys"] = lobbyKeys,
-            ["player"] = PhotonWire.EncodeTable(_Player.CustomProperties),
-            ["nick"] = _Player.NickName
+            ["player"] = PhotonWire.EncodeTable(_Player.CustomProperties)
         });
         return true;
     }
@@ -184,8 +183,7 @@ public static partial class PhotonNetwork
         {
             ["op"] = "join",
             ["name"] = roomName ?? string.Empty,
-            ["player"] = PhotonWire.EncodeTable(_Player.CustomProperties),
-            ["nick"] = _Player.NickName
+            ["player"] = PhotonWire.EncodeTable(_Player.CustomProperties)
         });
         return true;
     }
@@ -257,14 +255,6 @@ public static partial class PhotonNetwork
         }
     }
 
-    internal static void SendNickName(string nick)
-    {
-        if (_Room != null && _Conn != null)
-        {
-            Send(new JsonObject { ["op"] = "nick", ["nick"] = nick });
-        }
-    }
-
     static void Send(JsonObject message)
     {
         _Conn.Send(message);
@@ -312,7 +302,7 @@ public static partial class PhotonNetwork
     static void ResetState()
     {
         DropConnection();
-        _Player = new PhotonPlayer(true, -1, string.Empty);
+        _Player = new PhotonPlayer(true, -1);
         TimeOffset = 0;
         OnEventCall = null;
     }

@@ -2,15 +2,12 @@
 using System;
 using Hashtable = ExitGames.Client.Photon.Hashtable;
 
-public class PhotonPlayer : IComparable<PhotonPlayer>
+public class PhotonPlayer
 {
-    string nickName;
-
-    internal PhotonPlayer(bool isLocal, int actorId, string nick)
+    internal PhotonPlayer(bool isLocal, int actorId)
     {
         IsLocal = isLocal;
         ID = actorId;
-        nickName = nick ?? string.Empty;
         CustomProperties = new Hashtable();
     }
 
@@ -19,24 +16,6 @@ public class PhotonPlayer : IComparable<PhotonPlayer>
     public bool IsLocal { get; private set; }
 
     public Hashtable CustomProperties { get; internal set; }
-
-    public bool IsMasterClient
-    {
-        get { return PhotonNetwork.room != null && PhotonNetwork.room.MasterClientId == ID; }
-    }
-
-    public string NickName
-    {
-        get { return nickName; }
-        set
-        {
-            nickName = value ?? string.Empty;
-            if (IsLocal)
-            {
-                PhotonNetwork.SendNickName(nickName);
-            }
-        }
-    }
 
     [Obsolete("Use CustomProperties")]
     public Hashtable customProperties
@@ -63,20 +42,5 @@ public class PhotonPlayer : IComparable<PhotonPlayer>
             return player;
         }
         return null;
-    }
-
-    internal void SetNickFromServer(string nick)
-    {
-        nickName = nick ?? string.Empty;
-    }
-
-    public int CompareTo(PhotonPlayer other)
-    {
-        return ID.CompareTo(other.ID);
-    }
-
-    public override string ToString()
-    {
-        return "#" + ID.ToString("00") + " '" + NickName + "'" + (IsMasterClient ? "(master)" : string.Empty);
     }
 }

@@ -16,7 +16,6 @@ public class PhotonRoomServer
         public bool InLobby;
         public ServerRoom Room;
         public int Actor;
-        public string Nick = string.Empty;
         public Dictionary<string, JsonArray> Props = new Dictionary<string, JsonArray>();
     }
 
@@ -37,7 +36,6 @@ public class PhotonRoomServer
     readonly TcpListener _Listener;
     readonly List<Client> _Clients = new List<Client>();
     readonly Dictionary<string, ServerRoom> _Rooms = new Dictionary<string, ServerRoom>();
-    readonly ManualResetEventSlim _Stopped = new ManualResetEventSlim(false);
     readonly double _Epoch = PhotonWire.UnixSeconds();
 
     PhotonRoomServer(int port)
@@ -68,39 +66,14 @@ public class PhotonRoomServer
     {
         PhotonRoomServer server = Start(port);
         Console.WriteLine("Room server listening on " + server.Address);
-        server._Stopped.Wait();
-    }
-
-    public void Stop()
-    {
-        lock (_Gate)
-        {
-            if (_Stopped.IsSet)
-            {
-                return;
-            }
-            _Stopped.Set();
-            _Listener.Stop();
-            foreach (Client client in _Clients.ToArray())
-            {
-                client.Conn.Close();
-            }
-        }
+        Thread.Sleep(Timeout.Infinite);
     }
 
     void AcceptLoop()
     {
-        while (!_Stopped.IsSet)
+        while (true)
         {
-            TcpClient tcp;
-            try
-            {
-                tcp = _Listener.AcceptTcpClient();
-            }
-            catch (Exception)
-            {
-                return;
-            }
+            TcpClient tcp = _Listener.AcceptTcpClient();
             lock (_Gate)
             {
                 Client client = new Client();
@@ -189,13 +162,6 @@ public class PhotonRoomServer
                     PushRoomList();
                 }
                 break;
-            case "nick":
-                client.Nick = (string)message["nick"];
-                if (client.Room != null)
-                {
-                    Broadcast(client.Room, new JsonObject { ["op"] = "nick", ["actor"] = client.Actor, ["nick"] = client.Nick });
-                }
-                break;
             case "event":
                 if (client.Room != null)
                 {
@@ -260,7 +226,6 @@ public class PhotonRoomServer
         client.InLobby = false;
         client.Room = room;
         client.Actor = room.NextActor++;
-        client.Nick = (string)message["nick"] ?? string.Empty;
         client.Props.Clear();
         Merge(client.Props, message["player"].AsArray());
         if (room.Actors.Count == 0)
@@ -397,7 +362,7 @@ public class PhotonRoomServer
 
     static JsonObject ActorJson(Client actor)
     {
-        return new JsonObject { ["id"] = actor.Actor, ["nick"] = actor.Nick, ["props"] = Table(actor.Props, null) };
+        return new JsonObject { ["id"] = actor.Actor, ["props"] = Table(actor.Props, null) };
     }
 
     static JsonObject Failure(string op, int code, string text)

@@ -15,23 +15,17 @@ namespace PlayFab
     {
         public const string Currency = "GC";
 
-        private static string _storePath;
         private static readonly object _gate = new object();
         private static readonly JsonSerializerOptions _json = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
 
-        /// <summary>The data file: set here, else env PLAYFAB_STORE, else playfab-standin.json in the temp folder.</summary>
+        /// <summary>The data file: env PLAYFAB_STORE, else playfab-standin.json in the temp folder.</summary>
         public static string StorePath
         {
             get
             {
-                if (!string.IsNullOrEmpty(_storePath))
-                {
-                    return _storePath;
-                }
                 string fromEnv = Environment.GetEnvironmentVariable("PLAYFAB_STORE");
                 return string.IsNullOrEmpty(fromEnv) ? Path.Combine(Path.GetTempPath(), "playfab-standin.json") : fromEnv;
             }
-            set { _storePath = value; }
         }
 
         public static int StartingCredits
