@@ -59,9 +59,11 @@ public class TableTests
     public void T1_TableReportsEachSeatEverySecond()
     {
         string room = Rig.Create("Ann", 20, table: true);
-        using (Player bob = Join(room, "Bob"))
+        // Watched from the start: the chat line shows for five report ticks of this process's fast-run frames.
+        using (Player bob = new Player("--name", "Bob", "--join", room, "--table"))
         {
-            Rig.Until(() => Rig.TextOf("_PlayerName1") == "Bob" && Rig.TextOf("_PlayerPosition1") == "Bob has joined the room.");
+            bool chatted = false;
+            Rig.Until(() => (chatted |= Rig.TextOf("_PlayerPosition1") == "Bob has joined the room.") && Rig.TextOf("_PlayerName1") == "Bob");
             Assert.Equal("Ann", Rig.TextOf("_PlayerName0"));
             Assert.Equal(Rig.Balance.ToString("N0"), Rig.TextOf("_PlayerBank0"));
             Assert.Contains(",", Rig.TextOf("_PlayerBank1"));
