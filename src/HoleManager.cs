@@ -71,30 +71,15 @@ public class HoleManager : MonoBehaviour
         }
         if (hole < 1)
         {
-            hole = RoomInt("CurrentHole", 1);
+            hole = Mathf.Max(1, PhotonManager.Instance.RoomInt("CurrentHole"));
         }
 
         _HoleData = CourseManager.Instance.GetHole(hole);
         _Hole["hole"] = hole;
-        _Hole.Remove("ante");
-        int ante = RoomInt("Ante", -1);
-        if (ante >= 0)
-        {
-            _Hole["ante"] = ante;
-        }
+        int ante = PhotonManager.Instance.RoomInt("Ante");
+        _Hole["ante"] = ante;
         parText = _HoleData != null ? _HoleData.par.ToString() : string.Empty;
         yardText = _HoleData != null ? _HoleData.yards.ToString() : string.Empty;
         Debug.Log("LoadHole: hole " + hole + ", par " + parText + ", " + yardText + " yards, ante " + ante);
-    }
-
-    private int RoomInt(string key, int fallback)
-    {
-        int value;
-        if (PhotonNetwork.room != null && PhotonNetwork.room.CustomProperties[key] != null
-            && int.TryParse(PhotonNetwork.room.CustomProperties[key].ToString(), out value))
-        {
-            return value;
-        }
-        return fallback;
     }
 }

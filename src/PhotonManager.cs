@@ -171,7 +171,8 @@ public class PhotonManager : MonoBehaviour
         PhotonNetwork.room.SetCustomProperties(table);
     }
 
-    int RoomInt(string key)
+    // A room property holding a whole number (as an int or a string), 0 when missing.
+    public int RoomInt(string key)
     {
         int value = 0;
         if (PhotonNetwork.inRoom && PhotonNetwork.room.CustomProperties[key] != null)

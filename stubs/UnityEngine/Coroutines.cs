@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine scheduler (engine): Coroutine, YieldInstruction, WaitForSeconds, CustomYieldInstruction, WaitUntil.
+// Stand-in for Unity's coroutine scheduler (engine): Coroutine, YieldInstruction, WaitForSeconds, CustomYieldInstruction.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,13 +32,6 @@ namespace UnityEngine
         public object Current => null;
         public bool MoveNext() => keepWaiting;
         public virtual void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
     }
 
     internal static class Coroutines
