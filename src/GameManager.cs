@@ -868,7 +868,7 @@ public class GameManager : MonoBehaviour {
 				_totalWon += "a share of ";
 			}
 			_totalWon += "the hole:";
-		        string _playerWonString = string.Format("{0:0,0}", _playerWon.ToString());
+		        string _playerWonString = string.Format("{0:#,0}", _playerWon);
             _totalWon += " " + _playerWonString;
 			AudioManager.Sound("win_hole_clap", false);
 			PlayerManager.Instance.IncrementHolesWon();
@@ -881,7 +881,7 @@ public class GameManager : MonoBehaviour {
 				_totalWon += " your ante";
 			}
 			else {
-		        string _playerWonString = string.Format("{0:0,0}", GolfGame.Instance._CurrentBet.ToString());
+		        string _playerWonString = string.Format("{0:#,0}", GolfGame.Instance._CurrentBet);
                 _totalWon+=" "+_playerWonString+" (+ ante)";
 			}
 			_totalWon += "\n";
@@ -890,7 +890,7 @@ public class GameManager : MonoBehaviour {
 			foreach (KeyValuePair<string, int> _playerWattt in _playersWon) {
 				_winCount++;
 				
-		        string _amount = string.Format("{0:0,0}", _playerWattt.Value.ToString());
+		        string _amount = string.Format("{0:#,0}", _playerWattt.Value);
 				_totalWon += _playerWattt.Key+" won "+_amount;
 				if (_winCount < _numWinners) {
 					_totalWon += "; ";
@@ -1206,12 +1206,10 @@ public class GameManager : MonoBehaviour {
 				string _key="_Player"+_n.ToString();
 				int _thisPlayer=PhotonRoomToInt(_key);
 				if (_thisPlayer != 0) {
-					for (int _i=1; _i<5; _i++) {
-						PhotonPlayer _pp=PhotonPlayer.Find(_i);
-						if (_pp != (PhotonPlayer)null) {
-							if (Boolean.Parse(_pp.customProperties["_IsInRound"].ToString()) == true) {
-								_playersInRound.Add(_n);
-							}
+					PhotonPlayer _pp=PhotonPlayer.Find(_thisPlayer);
+					if (_pp != (PhotonPlayer)null) {
+						if (Boolean.Parse(_pp.customProperties["_IsInRound"].ToString()) == true) {
+							_playersInRound.Add(_n);
 						}
 					}
 				}

@@ -17,6 +17,11 @@ public class GameplayBallUI : UIGenericPanel
     /// </summary>
     private TweenTGGroup spinGroup;
     private bool isSpinning;
+    /// <summary>
+    /// Set by the turn's first start, so a later start (Space or the button) spins and swings no
+    /// second time; cleared when the panel tweens in again.
+    /// </summary>
+    private bool spun;
     private float defaultPositionX;
     private RectTransform localTransform;
 
@@ -56,12 +61,22 @@ public class GameplayBallUI : UIGenericPanel
                 );
     }
     
+    protected override void OnTweenInBegin()
+    {
+        base.OnTweenInBegin();
+        spun = false;
+    }
+
     /// <summary>
-    /// Scale-up to 1.2 then back to 1 runs alongside the spin; calling it while already spinning
-    /// starts a second DoSpinning coroutine.
+    /// Scale-up to 1.2 then back to 1 runs alongside the spin; the ball spins once a turn.
     /// </summary>
     public void StartSpinning()
     {
+        if (spun)
+        {
+            return;
+        }
+        spun = true;
         if (spinGroup == null)
         {
             spinGroup = new TweenTGGroup();
@@ -131,8 +146,8 @@ public class GameplayBallUI : UIGenericPanel
             ));
     }
     /// <summary>
-    /// The Space key is a keyboard shortcut for the same start/stop, but it skips the IsTweening
-    /// and once-per-turn checks of the button.
+    /// The Space key is a keyboard shortcut for the same start/stop; StartSpinning keeps it to one
+    /// spin a turn.
     /// </summary>
     void Update()
     {

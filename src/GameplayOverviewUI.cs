@@ -144,9 +144,8 @@ public class GameplayOverviewUI : UIGenericPanel
     {
         for (int i = 0; i < markerImageArray.Length; i++)
         {
-            // Markers without a sprite are never given one, because a null sprite skips the swap.
             if (gameState.playerList[i].inRound != SessionManager.PlayerState.DISCONNECTED
-                && markerImageArray[i].sprite != null && markerImageArray[i].sprite.name != gameState.playerList[i].portraitName)
+                && (markerImageArray[i].sprite == null || markerImageArray[i].sprite.name != gameState.playerList[i].portraitName))
             {
                 markerImageArray[i].sprite = Resources.Load<Sprite>("Markers/" + gameState.playerList[i].portraitName);
             }

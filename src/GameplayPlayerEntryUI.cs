@@ -104,6 +104,15 @@ public class GameplayPlayerEntryUI : MonoBehaviour
     }
 
     /// <summary>
+    /// Deactivating the entry (the pool does) stops the message coroutine, so its end is done here.
+    /// </summary>
+    void OnDisable()
+    {
+        waitForChatMsg = false;
+        position.text = positionTextBackup;
+    }
+
+    /// <summary>
     /// chatMsgCoroutine is not cleared here, but it is overwritten right after by every caller.
     /// </summary>
     void StopChatCoroutine()

@@ -158,8 +158,10 @@ public class GameState {
 
 		if (playerList[currentDealer].inRound != SessionManager.PlayerState.IN_ROUND) // Previous dealer is not in this hole, next player will be the dealer
         {
-			while (playerList[currentDealer].inRound != SessionManager.PlayerState.IN_ROUND || playerList[currentDealer].allIn == true)
+			int seatsPassed = 0; // after a full turn of all-in seats, the next seat in the round deals
+			while (playerList[currentDealer].inRound != SessionManager.PlayerState.IN_ROUND || (playerList[currentDealer].allIn == true && seatsPassed < 4))
             {
+                    seatsPassed++;
                     currentDealer++;
                     if (currentDealer >= 4)
                     {

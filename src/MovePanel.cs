@@ -99,6 +99,7 @@ public class MovePanel : MonoBehaviour
         // The move takes two seconds with an ease-out curve, and z is kept from the current
         // position.
         move.Add("time", 2.0f);
+        move.Add("islocal", true);
 
         iTween.MoveTo(gameObject, move);
     }
@@ -114,6 +115,7 @@ public class MovePanel : MonoBehaviour
         move.Add("position", onTarget);
         move.Add("easetype", "easeOutQuad");
         move.Add("time", 2.0f);
+        move.Add("islocal", true);
 
         iTween.MoveTo(gameObject, move);
     }

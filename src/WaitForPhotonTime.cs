@@ -5,10 +5,10 @@ using UnityEngine;
 /// rather than local frame time.
 /// </summary>
 public class WaitForPhotonTime : CustomYieldInstruction {
-    private float endTime;
+    private double endTime;
     public WaitForPhotonTime(float duration) {
         // The deadline is fixed at construction, e.g. time 100.0 plus duration 5 gives 105.0.
-        this.endTime = (float)PhotonNetwork.time + duration;
+        this.endTime = PhotonNetwork.time + duration;
     }
     public override bool keepWaiting {
         get { return PhotonNetwork.time < this.endTime; }

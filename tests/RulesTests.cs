@@ -81,6 +81,13 @@ public class RulesTests
         Assert.Equal(3, game.betStarter);
         Assert.Equal(Action.PENDING, game.playerList[0].action);
         Assert.Equal(Action.CHECK, game.playerList[1].action);
+
+        // The dealer left the round and everyone still in it is all in: the next of them deals.
+        game = Seats(State.IN_ROUND, State.WAITING, State.IN_ROUND);
+        game.playerList[0].allIn = game.playerList[2].allIn = true;
+        game.currentDealer = 1;
+        Assert.True(System.Threading.Tasks.Task.Run(game.PrepareGameStateForBetting).Wait(5000), "no dealer found");
+        Assert.Equal(2, game.currentPlayer);
     }
 
     [Fact]

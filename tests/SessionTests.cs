@@ -76,7 +76,20 @@ public class SessionTests
         {
             Ante(bob);
             Rig.Until(() => Rig.Shown("timerText"));
-            BothSwing(bob);
+            // Ann swings with Space; Space pressed again once the swing is sent neither spins nor swings.
+            Rig.Until(() => Rig.Shown(BallButton));
+            Host.PressKey(KeyCode.Space);
+            Rig.Frames(30);
+            Host.PressKey(KeyCode.Space);
+            Rig.Until(() => PlayerManager.Instance._BallsHit == 1);
+            Host.PressKey(KeyCode.Space);
+            Rig.Frames(3);
+            Host.PressKey(KeyCode.Space);
+            Rig.Frames(30);
+            bob.Sees(BallButton + " [on]");
+            bob.Click(BallButton);
+            bob.Click(BallButton);
+            Rig.Until(() => Rig.State.gamePhase == Phase.BET, 30);
             Assert.All(Rig.State.playerList.Take(2), p => Assert.NotEqual("Tee", p.uiPosition));
             Assert.All(Rig.State.playerList.Take(2), p => Assert.Contains("Green Chance", p.odds));
             Assert.All(Rig.State.playerList.Take(2), p => Assert.NotEqual(Vector3.zero, p.ballPosition));
@@ -173,6 +186,15 @@ public class SessionTests
         Rig.Later(3);
         Assert.Contains("position: hello", Rig.Screen());
         Rig.Later(1.5);
+        Assert.DoesNotContain("position: hello", Rig.Screen());
+
+        // A seat put back in the pool while it shows a message shows positions again when it is used.
+        chat.onEndEdit.Invoke("hello");
+        Rig.Until(() => Rig.Screen().Contains("position: hello"));
+        GameObject seat = Object.FindObjectOfType<GameplayPlayerEntryUI>().gameObject;
+        seat.SetActive(false);
+        seat.SetActive(true);
+        PrefabSingletonBehaviour<SessionUI>.Instance.UpdateUI(Rig.State);
         Assert.DoesNotContain("position: hello", Rig.Screen());
     }
 

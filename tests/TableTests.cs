@@ -111,6 +111,9 @@ public class TableTests
             Assert.Equal("Ante: 20", Rig.TextOf("_PanelTextAnte"));
             Assert.Equal(bank - 20, Rig.Balance);
             Rig.Until(() => Rig.TextOf("_PlayerAction0") == "ANTE");
+            // The master's dealer and blinds come from the seats whose players are in the round, each seat once.
+            Table.SetDealer();
+            Assert.Equal((1, 2, 0), (Table._CurrentDealer, Table._CurrentBlindSmall, Table._CurrentBlindBig));
             Phase("BET", "_CurrentPlayer", 1, "_RequiredBet", 40);
             Assert.True(Rig.Shown("_PanelAction"));
             Assert.Equal("Call", Rig.TextOf("_PanelTextCall"));
@@ -213,8 +216,10 @@ public class TableTests
     public void T7_PanelRecordsPositionsAndTweens()
     {
         Host.Reset();
-        Scene.Add<UnityEngine.UI.CanvasScaler>(Scene.Obj("Canvas"));
-        MovePanel panel = Scene.Add<MovePanel>(Scene.Obj("Panel"));
+        GameObject canvas = Scene.Obj("Canvas");
+        Scene.Add<UnityEngine.UI.CanvasScaler>(canvas);
+        canvas.transform.position = new Vector3(480, 270, 0);
+        MovePanel panel = Scene.Add<MovePanel>(Scene.Obj("Panel", canvas.transform));
         panel.transform.localPosition = new Vector3(5, 6, 0);
         panel.SetOn();
         panel.transform.localPosition = new Vector3(300, 0, 0);
