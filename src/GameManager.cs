@@ -353,6 +353,7 @@ public class GameManager : MonoBehaviour {
 		}
 		_DebugCurrentHole=_CurrentHole;
 		_CourseHolesRemaining=_MaxHoles-_CurrentHole;
+		PhotonManager.Instance.SetRoomProperty("_CurrentHole", _CurrentHole);
 	}
 
 	public void AdvanceHoleRandom() {
@@ -1666,6 +1667,7 @@ public class GameManager : MonoBehaviour {
 				}
 				if (_newServerPhase != _ServerPhase) {
 					Debug.Log ("MasterClient says new server phase should be "+_newServerPhase);
+					PhotonManager.Instance.SetRoomProperty("_CurrentPhase", _newServerPhase.ToString());
 				}
 			}
 		}

@@ -159,7 +159,7 @@ public class PhotonManager : MonoBehaviour
         return table;
     }
 
-    void SetRoomProperty(string key, object value)
+    public void SetRoomProperty(string key, object value)
     {
         if (!PhotonNetwork.inRoom)
         {
@@ -356,6 +356,10 @@ public class PhotonManager : MonoBehaviour
         if (changes.ContainsKey("_CurrentPot"))
         {
             game.UpdatePot();
+        }
+        if (changes.ContainsKey("_CurrentHole"))
+        {
+            game.SetHoleCurrentFromPhoton();
         }
         // A hole's winnings; the master's reset to zero when a new hole starts is no hole over.
         for (int seat = 1; seat <= MaxSeats; seat++)

@@ -9,7 +9,7 @@ public class TableTests
 {
     static GameManager Table => GameManager.Instance;
 
-    // Sets room keys as the server would (the table's own phase advance only logs).
+    // Sets room keys as the master would, for the steps that no button of this scene ends.
     static void SetRoom(params object[] pairs)
     {
         ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
@@ -36,22 +36,21 @@ public class TableTests
         return player;
     }
 
-    // Ann's table with the others seated; everyone has readied for the hole and Ann has locked the room.
+    // Ann's table with the others seated; everyone has readied for the hole, Ann has locked the room and moved it to ANTE.
     static Player[] Seated(int ante = 20, params string[] others)
     {
         string room = Rig.Create("Ann", ante, table: true);
         Player[] players = others.DefaultIfEmpty("Bob").Select(n => Join(room, n)).ToArray();
-        Phase("NEW");
         foreach (Player p in players)
         {
             p.Expect("_CurrentPhase=NEW");
             p.Do("click _NewButton");
         }
-        Rig.Until(() => PhotonNetwork.playerList.Count(p => Prop(p, "_IsInRound") == "True") == players.Length);
+        Rig.Until(() => PhotonNetwork.playerList.Count(p => Prop(p, "_IsInRound") == "True") == players.Length && Rig.Shown("_NewButton"));
         Rig.Click("_NewButton");
         Rig.Click("_LockRoomButton");
-        // The master has seen everyone ready when it clears the last outcomes.
-        Rig.Until(() => PhotonNetwork.room.CustomProperties["_Outcome1"] != null);
+        // The master has seen everyone ready when it moves the room on to ANTE.
+        Rig.Until(() => Table._ServerPhase == GameManager.GamePhase.ANTE);
         return players;
     }
 
@@ -79,7 +78,8 @@ public class TableTests
     public void T2_NewHoleWaitsForPlayersThenLocksTheRoom()
     {
         string room = Rig.Create("Ann", 20, table: true);
-        Phase("NEW");
+        // The master moves the room from INITIALIZE to NEW by itself.
+        Rig.Until(() => Table._ServerPhase == GameManager.GamePhase.NEW);
         Rig.Frames(31);
         Assert.Equal("Waiting for Players", Rig.TextOf("_PanelTextNew"));
         Assert.False(Rig.Shown("_NewButton"));
@@ -93,9 +93,10 @@ public class TableTests
             Rig.Click("_LockRoomButton");
             Assert.False(PhotonNetwork.room.IsOpen);
             Assert.True(Table._IsInRound);
-            Rig.Until(() => Rig.TextOf("_PlayerAction0") == "READY" && Rig.TextOf("_PlayerAction1") == "READY");
-            // Everyone is ready: the master clears the last outcomes, which is no hole over.
+            // Everyone is ready: the master clears the last outcomes, which is no hole over, and moves the room to ANTE.
             Rig.Until(() => PhotonNetwork.room.CustomProperties["_Outcome1"] != null);
+            Assert.Equal("ANTE", PhotonNetwork.room.CustomProperties["_CurrentPhase"]);
+            Rig.Until(() => Rig.TextOf("_PlayerAction0") == "ANTE" && Rig.TextOf("_PlayerAction1") == "ANTE");
             Rig.Frames(3);
             Assert.False(Rig.Shown("_PanelAlert"));
         }
@@ -106,10 +107,9 @@ public class TableTests
     {
         using (Player bob = Seated()[0])
         {
-            int bank = Rig.Balance;
-            Phase("ANTE");
+            int bank = PlayFab.PlayFabService.StartingCredits + 2 * PlayFab.PlayFabService.RewardCredits;
+            Rig.Until(() => Rig.Balance == bank - 20 && !Table._IsActionNecessary);
             Assert.Equal("Ante: 20", Rig.TextOf("_PanelTextAnte"));
-            Assert.Equal(bank - 20, Rig.Balance);
             Rig.Until(() => Rig.TextOf("_PlayerAction0") == "ANTE");
             // The master's dealer and blinds come from the seats whose players are in the round, each seat once.
             Table.SetDealer();
@@ -119,7 +119,10 @@ public class TableTests
             Assert.Equal("Call", Rig.TextOf("_PanelTextCall"));
             Rig.Click("Call");
             Assert.Equal(bank - 60, Rig.Balance);
-            Phase("SWING");
+            // Everyone is done betting: the master moves the room on to SWING.
+            Table.GotoWait();
+            bob.Do("send Table GotoWait");
+            Rig.Until(() => Table._ServerPhase == GameManager.GamePhase.SWING && !Table._IsActionNecessary);
             Assert.True(Find("GolferCamera").enabled);
             Host.RunFor(2);
             Near(Vector3.zero, Table._PanelPosition.transform.localPosition);
@@ -146,6 +149,14 @@ public class TableTests
             bob.Do("screen");
             bob.Expect("_AlertText: LOSS! You have lost: your ante | Ann won 40");
             Assert.Equal(bank + 40, Rig.Balance);
+            // Both are done with the hole: the master moves the room to NEW on the next hole, which Bob's table plays.
+            int seen = bob.Lines().Count;
+            Table.GotoWait();
+            bob.Do("send Table GotoWait");
+            bob.Expect("_CurrentPhase=NEW", seen);
+            Assert.Equal(2, PhotonManager.Instance.RoomInt("_CurrentHole"));
+            bob.Do("click _NewButton");
+            bob.Expect("NewHole: hole 2", seen);
         }
     }
 
@@ -246,7 +257,6 @@ public class TableTests
     {
         using (Player bob = Seated(5000)[0])
         {
-            SetRoom("_CurrentPhase", "ANTE");
             Rig.Until(() => !PhotonNetwork.inRoom);
             Assert.Equal("Game Over", Rig.TextOf("_AlertTitle"));
             Assert.StartsWith("You cannot afford to ante.", Rig.TextOf("_AlertText"));
@@ -258,6 +268,8 @@ public class TableTests
     {
         using (Player bob = Seated()[0])
         {
+            // Bob has paid his ante (which publishes his seat) before his seat is put in the hole, all in.
+            Rig.Until(() => Prop(PhotonNetwork.otherPlayers[0], "_CurrentAction") == "ANTE");
             GolfGame.Instance._IsInHole = true;
             PhotonNetwork.otherPlayers[0].SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "_IsInHole", "True" }, { "_IsAllIn", "True" }, { "_CurrentBet", "10" } });
             SetRoom("_CurrentPhase", "RESOLVE", "_CurrentPot", 100);
