@@ -268,8 +268,12 @@ public class TableTests
     {
         using (Player bob = Seated()[0])
         {
-            // Bob has paid his ante (which publishes his seat) before his seat is put in the hole, all in.
-            Rig.Until(() => Prop(PhotonNetwork.otherPlayers[0], "_CurrentAction") == "ANTE");
+            // Bob's seat has settled after his ante (his wallet's changes publish it again) before it is put in the hole, all in.
+            PhotonPlayer other = PhotonNetwork.otherPlayers[0];
+            bob.Expect("PlayFab GC balance");
+            Rig.Until(() => Prop(other, "_CurrentAction") == "ANTE" && Prop(other, "_Bank") == (PlayFab.PlayFabService.StartingCredits + 2 * PlayFab.PlayFabService.RewardCredits - 20).ToString());
+            DateTime relayed = DateTime.Now.AddSeconds(0.5);
+            Rig.Until(() => DateTime.Now > relayed);
             GolfGame.Instance._IsInHole = true;
             PhotonNetwork.otherPlayers[0].SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "_IsInHole", "True" }, { "_IsAllIn", "True" }, { "_CurrentBet", "10" } });
             SetRoom("_CurrentPhase", "RESOLVE", "_CurrentPot", 100);
