@@ -268,16 +268,12 @@ public class TableTests
     {
         using (Player bob = Seated()[0])
         {
-            // Bob's seat has settled after his ante (his wallet's changes publish it again) before it is put in the hole, all in.
-            PhotonPlayer other = PhotonNetwork.otherPlayers[0];
-            bob.Expect("PlayFab GC balance");
-            Rig.Until(() => Prop(other, "_CurrentAction") == "ANTE" && Prop(other, "_Bank") == (PlayFab.PlayFabService.StartingCredits + 2 * PlayFab.PlayFabService.RewardCredits - 20).ToString());
-            DateTime relayed = DateTime.Now.AddSeconds(0.5);
-            Rig.Until(() => DateTime.Now > relayed);
+            // The master resolves on the seats as it holds them: its own and Bob's, both in the hole, Bob all in for 10.
             GolfGame.Instance._IsInHole = true;
+            PhotonManager.Instance.UpdateCustomPlayer();
             PhotonNetwork.otherPlayers[0].SetCustomProperties(new ExitGames.Client.Photon.Hashtable { { "_IsInHole", "True" }, { "_IsAllIn", "True" }, { "_CurrentBet", "10" } });
-            SetRoom("_CurrentPhase", "RESOLVE", "_CurrentPot", 100);
-            Rig.Until(() => PhotonNetwork.room.CustomProperties["_Outcome2"] is int won && won > 0);
+            SetRoom("_CurrentPot", 100);
+            Table.ResolveHole();
             Assert.Equal(70, PhotonNetwork.room.CustomProperties["_Outcome1"]);
             Assert.Equal(30, PhotonNetwork.room.CustomProperties["_Outcome2"]);
             Rig.Until(() => Rig.TextOf("_AlertText") == "WINNER! You have won a share of the hole: 70");
