@@ -108,7 +108,7 @@ public class GameplayActionsPanelUI: UIGenericFadePanel
         // 0..1 range that OnUIBetRaise receives.
         raiseSlider.onValueChanged.AddListener((a) =>
         {
-            PrefabSingletonBehaviour<SessionUI>.Instance.Pot.ShowSliderBetAmout(raiseSlider.normalizedValue);
+            SessionUI.Instance.Pot.ShowSliderBetAmout(raiseSlider.normalizedValue);
         });
     }
     /// <summary>

@@ -25,12 +25,12 @@ public class GameplayBallInputUI : UIGenericPanel
             {
                 if (!clicked)
                 {
-                    PrefabSingletonBehaviour<SessionUI>.Instance.Ball.StartSpinning();
+                    SessionUI.Instance.Ball.StartSpinning();
                     clicked = true;
                 }
                 else
                 {
-                    PrefabSingletonBehaviour<SessionUI>.Instance.Ball.StopSpinning();
+                    SessionUI.Instance.Ball.StopSpinning();
                 }
             }
         });

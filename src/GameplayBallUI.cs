@@ -117,7 +117,7 @@ public class GameplayBallUI : UIGenericPanel
     IEnumerator DoSpinning()
     {
         float deltaDegrees = 0.0f;
-        spinGroup.Add(SingletonBehaviour<TweenTGManager>.Instance.StartTween(0.75f, (f) => {
+        spinGroup.Add(TweenTGManager.Instance.StartTween(0.75f, (f) => {
             deltaDegrees = EasingUtility.Interpolate(
                     0.0f,
                     1080.0f,

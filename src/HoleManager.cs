@@ -42,9 +42,9 @@ public class HoleManager : MonoBehaviour
             {
                 LoadHole(false);
             }
-            if (SingletonBehaviour<SessionUI>.InstanceExists())
+            if (SessionUI.InstanceExists())
             {
-                PrefabSingletonBehaviour<SessionUI>.Instance.UpdateUI(session.GetGamestate());
+                SessionUI.Instance.UpdateUI(session.GetGamestate());
             }
         }
     }

@@ -57,9 +57,9 @@ public class PhotonChatManager : MonoBehaviour
         {
             return;
         }
-        if (SingletonBehaviour<SessionUI>.InstanceExists())
+        if (SessionUI.InstanceExists())
         {
-            PrefabSingletonBehaviour<SessionUI>.Instance.UpdateChatMsg(sender, msg);
+            SessionUI.Instance.UpdateChatMsg(sender, msg);
         }
         if (GameManager.Instance != null)
         {

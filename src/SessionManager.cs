@@ -87,9 +87,9 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         PhotonNetwork.player.SetCustomProperties(table);
 
         //If Session UI is not already in Overview set it to wait
-        if (PrefabSingletonBehaviour<SessionUI>.Instance.CurrentState != SessionUIState.OVERVIEW_WAIT)
+        if (SessionUI.Instance.CurrentState != SessionUIState.OVERVIEW_WAIT)
         {
-            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
+            SessionUI.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
         }
 
         if (PhotonNetwork.isMasterClient)
@@ -167,9 +167,9 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
     private void DeserializeGameState(string json)
     {
         gameState.Deserialize(json);
-        if (SingletonBehaviour<SessionUI>.InstanceExists())
+        if (SessionUI.InstanceExists())
         {
-            PrefabSingletonBehaviour<SessionUI>.Instance.UpdateUI(gameState);
+            SessionUI.Instance.UpdateUI(gameState);
         }
         
     }
@@ -452,14 +452,14 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
             case GamePhase.NEWROUND:
                 if (PhotonNetwork.room.PlayerCount >= 2)
                 {
-                    if (gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)].action != PlayerAction.ANTE && PrefabSingletonBehaviour<SessionUI>.Instance.CurrentState != SessionUIState.OVERVIEW_ANTEUP)
+                    if (gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)].action != PlayerAction.ANTE && SessionUI.Instance.CurrentState != SessionUIState.OVERVIEW_ANTEUP)
                     {
-                        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_ANTEUP);
+                        SessionUI.Instance.SetState(SessionUIState.OVERVIEW_ANTEUP);
                     }
                 }
-                else if (PrefabSingletonBehaviour<SessionUI>.Instance.CurrentState != SessionUIState.OVERVIEW_WAIT)
+                else if (SessionUI.Instance.CurrentState != SessionUIState.OVERVIEW_WAIT)
                 {
-                    PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
+                    SessionUI.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
                 }
                 break;
             case GamePhase.BET:
@@ -475,18 +475,18 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                         }
                         else if (AnyoneBeforeMeBetted() && !(gameState.playerList[gameState.currentPlayer].allIn)) //Raise, cal, Fold
                         {
-                            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.BETTING_CALL);
+                            SessionUI.Instance.SetState(SessionUIState.BETTING_CALL);
                             ClientTimer(10);
                         }
                         else if (gameState.playerList[gameState.currentPlayer].action == PlayerAction.PENDING) //Raise, Check, Fold
                         {
-                            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.BETTING_CHECK);
+                            SessionUI.Instance.SetState(SessionUIState.BETTING_CHECK);
                             ClientTimer(10);
                         }
                         else if (gameState.playerList[gameState.currentPlayer].allIn)
                         {
 
-                            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+                            SessionUI.Instance.SetState(SessionUIState.IDLE);
                             OnUIAfterAllIn();
                         }
                     }
@@ -495,15 +495,15 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                 {
                     if (gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)].inRound == PlayerState.IN_ROUND)
                     {
-                        if (PrefabSingletonBehaviour<SessionUI>.Instance.CurrentState != SessionUIState.IDLE)
+                        if (SessionUI.Instance.CurrentState != SessionUIState.IDLE)
                         {
-                            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+                            SessionUI.Instance.SetState(SessionUIState.IDLE);
                         }
                     }
 
                     else if (gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)].inRound == PlayerState.WAITING) //We folded
                     {
-                        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
+                        SessionUI.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
                     }
                 }
 
@@ -516,9 +516,9 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                         if (gameState.playerList[gamestatepost].inRound == PlayerState.IN_ROUND)
                         {
                             PlayerAction action = gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)].action;
-                            if (action != PlayerAction.SWING && action != PlayerAction.READY && PrefabSingletonBehaviour<SessionUI>.Instance.CurrentState != SessionUIState.SWING && (int)PhotonNetwork.player.CustomProperties["Action"] != (int)PlayerAction.SWING && (int)PhotonNetwork.player.CustomProperties["Action"] != (int)PlayerAction.READY)
+                            if (action != PlayerAction.SWING && action != PlayerAction.READY && SessionUI.Instance.CurrentState != SessionUIState.SWING && (int)PhotonNetwork.player.CustomProperties["Action"] != (int)PlayerAction.SWING && (int)PhotonNetwork.player.CustomProperties["Action"] != (int)PlayerAction.READY)
                             {
-                                PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.SWING);
+                                SessionUI.Instance.SetState(SessionUIState.SWING);
                                 StartClientSwingTimer(12);
                                 ClientTimer(10);
                             }                    
@@ -528,15 +528,15 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                 }
                 break;            
             case GamePhase.RESOLVE:
-                if (PrefabSingletonBehaviour<SessionUI>.Instance.CurrentState != SessionUIState.OVERVIEW_WAIT)
+                if (SessionUI.Instance.CurrentState != SessionUIState.OVERVIEW_WAIT)
                 {
-                    PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
+                    SessionUI.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
                 }
                 if (gameState.winningsCalculated)
                 {
                     GameState.Player _you = gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)];
 
-                    PrefabSingletonBehaviour<SessionUI>.Instance.ShowWinMessage(gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)], gameState.numberOfWinners);
+                    SessionUI.Instance.ShowWinMessage(gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)], gameState.numberOfWinners);
 
                     // Show message
                     // Adjust bank
@@ -630,7 +630,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
 
     private void ClientTimer(float duration)
     {
-        PrefabSingletonBehaviour<SessionUI>.Instance.Timer.StartTimer(duration);
+        SessionUI.Instance.Timer.StartTimer(duration);
     }
 
     private bool AllPlayerInRound()
@@ -821,22 +821,22 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
 
     public void OnUIAnteUpAndPlay()
     {
-        if (SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance() >= sessionSettings.Ante)
+        if (WalletManager.Instance.GetCreditsBalance() >= sessionSettings.Ante)
         {
             ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
             table.Add("Action", PlayerAction.ANTE);
             table.Add("InRound", PlayerState.IN_ROUND); //Are we in the round or not
 
             // Get this player's balance, pay the ante
-            SingletonBehaviour<PlayerManager>.Instance.AdjustBank(sessionSettings.Ante * -1);
-            table.Add("Bank", SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance());
+            PlayerManager.Instance.AdjustBank(sessionSettings.Ante * -1);
+            table.Add("Bank", WalletManager.Instance.GetCreditsBalance());
 
             GolfGame.Instance.NewHole();
             _BallManager.ResetBall();
 
             CameraMain();
             // Disable the ante from happening again
-            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
+            SessionUI.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
 
             table.Add("BallPosition", _BallManager._BallHolder.transform.position);
             table.Add("PortraitName", PlayerManager.Instance._Marker);
@@ -859,10 +859,10 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         double _Timer = 0;
         _Timer = PhotonRoundTimer.Instance.StopRoundNow();
         _GolferManager.PlaySwing();
-        SingletonBehaviour<PlayerManager>.Instance.IncrementBallsHit(_Timer);
+        PlayerManager.Instance.IncrementBallsHit(_Timer);
 
 
-        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+        SessionUI.Instance.SetState(SessionUIState.IDLE);
 
         StopClientSwingTimer();
         clientSwingTimer = null;
@@ -872,7 +872,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
         table.Add("Action", PlayerAction.CHECK);
 
-        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+        SessionUI.Instance.SetState(SessionUIState.IDLE);
 
         Debug.Log("Player" + PhotonNetwork.player.ID + " Check");
         PhotonNetwork.player.SetCustomProperties(table);
@@ -886,7 +886,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         //Calculate bet
         table.Add("Bet", Mathf.RoundToInt(Mathf.Lerp(sessionSettings.MinBet + previousBet, sessionSettings.GetMaxBet(default(GameState.Player)), normalized)));
 
-        if ((int)table["Bet"] == SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance()) //All in
+        if ((int)table["Bet"] == WalletManager.Instance.GetCreditsBalance()) //All in
         {
             table.Add("Action", PlayerAction.ALLIN);
         }
@@ -895,10 +895,10 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
             table.Add("Action", PlayerAction.RAISE);
         }
 
-        SingletonBehaviour<PlayerManager>.Instance.AdjustBank((int)table["Bet"]*-1);
-        table.Add("Bank", SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance());
+        PlayerManager.Instance.AdjustBank((int)table["Bet"]*-1);
+        table.Add("Bank", WalletManager.Instance.GetCreditsBalance());
 
-        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+        SessionUI.Instance.SetState(SessionUIState.IDLE);
 
         Debug.Log("Player" + PhotonNetwork.player.ID + " Raise");
         PhotonNetwork.player.SetCustomProperties(table);
@@ -907,7 +907,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
     public void OnUIBetCall()
     {
         int previousBet = gameState.GetPreviousBetAmount();
-        if (SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance() > previousBet) //We can't pay hole amount so we ALLIN
+        if (WalletManager.Instance.GetCreditsBalance() > previousBet) //We can't pay hole amount so we ALLIN
         {
             ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
             table.Add("Action", PlayerAction.CALL);
@@ -921,10 +921,10 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                 table.Add("Bet", previousBet);
             }
 
-            SingletonBehaviour<PlayerManager>.Instance.AdjustBank((int)table["Bet"] *-1);
-            table.Add("Bank", SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance());
+            PlayerManager.Instance.AdjustBank((int)table["Bet"] *-1);
+            table.Add("Bank", WalletManager.Instance.GetCreditsBalance());
 
-            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+            SessionUI.Instance.SetState(SessionUIState.IDLE);
 
             Debug.Log("Player" + PhotonNetwork.player.ID + " Call");
             PhotonNetwork.player.SetCustomProperties(table);
@@ -933,12 +933,12 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         {
             ExitGames.Client.Photon.Hashtable table = new ExitGames.Client.Photon.Hashtable();
             table.Add("Action", PlayerAction.ALLIN); //We ALLIN
-            table.Add("Bet", SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance());
+            table.Add("Bet", WalletManager.Instance.GetCreditsBalance());
 
-            SingletonBehaviour<PlayerManager>.Instance.AdjustBank((int)table["Bet"]*-1);
-            table.Add("Bank", SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance());
+            PlayerManager.Instance.AdjustBank((int)table["Bet"]*-1);
+            table.Add("Bank", WalletManager.Instance.GetCreditsBalance());
 
-            PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+            SessionUI.Instance.SetState(SessionUIState.IDLE);
 
             Debug.Log("Player" + PhotonNetwork.player.ID + " AllIn");
             PhotonNetwork.player.SetCustomProperties(table);
@@ -952,7 +952,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         table.Add("Action", PlayerAction.FOLD);
         table.Add("InRound", PlayerState.WAITING);
 
-        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
+        SessionUI.Instance.SetState(SessionUIState.OVERVIEW_WAIT);
 
         Debug.Log("Player" + PhotonNetwork.player.ID + " Fold");
         PhotonNetwork.player.SetCustomProperties(table);
@@ -971,7 +971,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         {
             table.Add("Action", PlayerAction.CHECK);
         }
-        PrefabSingletonBehaviour<SessionUI>.Instance.SetState(SessionUIState.IDLE);
+        SessionUI.Instance.SetState(SessionUIState.IDLE);
 
 
         Debug.Log("Player" + PhotonNetwork.player.ID + " Call");

@@ -58,15 +58,15 @@ public struct SessionSettings
     {
         if (gameMode == SessionSettings.GameMode.NOLIMIT)
         {
-            maxBet = SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance();
+            maxBet = WalletManager.Instance.GetCreditsBalance();
             return maxBet;
         }
         else
         {
             // A tie between balance and pot returns the balance, which is the same amount.
-            maxBet = SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance() > SimpleSingletonBehaviour<SessionManager>.Instance.GetGamestate().pot ? SimpleSingletonBehaviour<SessionManager>.Instance.GetGamestate().pot : SingletonBehaviour<WalletManager>.Instance.GetCreditsBalance();
+            maxBet = WalletManager.Instance.GetCreditsBalance() > SessionManager.Instance.GetGamestate().pot ? SessionManager.Instance.GetGamestate().pot : WalletManager.Instance.GetCreditsBalance();
 
-            if ( SimpleSingletonBehaviour<SessionManager>.Instance.GetGamestate().pot == 0 )
+            if ( SessionManager.Instance.GetGamestate().pot == 0 )
             {
                 maxBet = ante;
             }
