@@ -456,19 +456,19 @@ public class GameManager : MonoBehaviour {
 		for (int _clgroup=1; _clgroup<=_MaxHoles; _clgroup++) {
 			_CameraGolfer.GetComponent<Camera>().enabled=false;
 			GameObject _cameraLookup=GameObject.Find("Hole"+_clgroup+"-Camera");
-			if (_cameraLookup != (GameObject)null) {
+			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
 			_cameraLookup=GameObject.Find("Hole"+_clgroup+"-Overview-Camera");
-			if (_cameraLookup != (GameObject)null) {
+			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
 			_cameraLookup=GameObject.Find("Hole"+_clgroup+"-Overview-Camera-Green");
-			if (_cameraLookup != (GameObject)null) {
+			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
 			_cameraLookup=GameObject.Find("Hole"+_clgroup+"-Hole-Camera");
-			if (_cameraLookup != (GameObject)null) {
+			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
 		}
@@ -835,9 +835,8 @@ public class GameManager : MonoBehaviour {
 		Dictionary<string, int> _playersWon=new Dictionary<string, int>();
 		Sprite _chip=null;
 		for (int _n=1;_n<5;_n++) {
-			int _thisPlayerID=0;
 			string _key="_Player"+_n.ToString();
-			_thisPlayerID=PhotonRoomToInt(_key);
+			int _thisPlayerID=PhotonRoomToInt(_key);
 			string _wonKey="_Outcome"+_n.ToString();
 			int _haveWon=PhotonRoomToInt(_wonKey);
 			if (_thisPlayerID == PhotonManager.Instance._MyRoomID) {
@@ -912,9 +911,8 @@ public class GameManager : MonoBehaviour {
 
 	public void ReportPlayerChat (int _id, string _txt) {
 		for (int _n=1;_n<5;_n++) {
-			int _thisPlayerID=0;
 			string _key="_Player"+_n.ToString();
-			_thisPlayerID=PhotonRoomToInt(_key);
+			int _thisPlayerID=PhotonRoomToInt(_key);
 			if (_thisPlayerID == _id) {
 				_PlayerUIPosition[_n].text=_txt;
 				_PlayerChatting[_n]=5;
@@ -929,9 +927,8 @@ public class GameManager : MonoBehaviour {
 			int _antecount=0;
 			bool _isInHole=false;
 			for (int _n=1;_n<5;_n++) {
-				int _thisPlayerID=0;
 				string _key=_prefix+_n.ToString();
-				_thisPlayerID=PhotonRoomToInt(_key);
+				int _thisPlayerID=PhotonRoomToInt(_key);
 				if (_thisPlayerID == PhotonManager.Instance._MyRoomID) {
 					_MyPosition=_n;
 				}
@@ -1208,7 +1205,7 @@ public class GameManager : MonoBehaviour {
 				int _thisPlayer=PhotonRoomToInt(_key);
 				if (_thisPlayer != 0) {
 					PhotonPlayer _pp=PhotonPlayer.Find(_thisPlayer);
-					if (_pp != (PhotonPlayer)null) {
+					if (_pp != null) {
 						if (Boolean.Parse(_pp.customProperties["_IsInRound"].ToString()) == true) {
 							_playersInRound.Add(_n);
 						}
@@ -1402,8 +1399,7 @@ public class GameManager : MonoBehaviour {
 	}
 
 	public void SwingClub () {
-		double _elapsedTime = 0;
-		_elapsedTime = PhotonRoundTimer.Instance.StopRoundNow();
+		double _elapsedTime = PhotonRoundTimer.Instance.StopRoundNow();
 		ManualBallHide();
 		_GolferManager.PlaySwing();
         PlayerManager.Instance.IncrementBallsHit(_elapsedTime);

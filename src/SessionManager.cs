@@ -856,8 +856,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         PhotonNetwork.player.SetCustomProperties(table);
         GolfGame.Instance.SwingClubResult();
 
-        double _Timer = 0;
-        _Timer = PhotonRoundTimer.Instance.StopRoundNow();
+        double _Timer = PhotonRoundTimer.Instance.StopRoundNow();
         _GolferManager.PlaySwing();
         PlayerManager.Instance.IncrementBallsHit(_Timer);
 
