@@ -34,9 +34,9 @@ public class GameState {
 
 	public void SetDealer()
 	{
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < playerList.Length; i++) {
 			currentDealer++;
-			if (currentDealer >= 4) {				
+			if (currentDealer >= playerList.Length) {				
 				currentDealer = 0;
 			}
 			if (playerList[currentDealer].inRound == SessionManager.PlayerState.IN_ROUND && playerList[currentDealer].allIn == false)
@@ -159,11 +159,11 @@ public class GameState {
 		if (playerList[currentDealer].inRound != SessionManager.PlayerState.IN_ROUND) // Previous dealer is not in this hole, next player will be the dealer
         {
 			int seatsPassed = 0; // after a full turn of all-in seats, the next seat in the round deals
-			while (playerList[currentDealer].inRound != SessionManager.PlayerState.IN_ROUND || (playerList[currentDealer].allIn == true && seatsPassed < 4))
+			while (playerList[currentDealer].inRound != SessionManager.PlayerState.IN_ROUND || (playerList[currentDealer].allIn == true && seatsPassed < playerList.Length))
             {
                     seatsPassed++;
                     currentDealer++;
-                    if (currentDealer >= 4)
+                    if (currentDealer >= playerList.Length)
                     {
                         currentDealer = 0;
                     }
@@ -240,7 +240,7 @@ public class GameState {
                     int j = i - 1;
                     if (j < 0)
                     {
-                        j = 3;    
+                        j = playerList.Length - 1;    
                     }
                     if (playerList[j].bet > playerList[i].bet)
                     {

@@ -111,7 +111,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         gameState.pot = 0;
         gameState.hole = 1;
 
-        for (int i = 0; i < 4; i++)
+        for (int i = 0; i < gameState.playerList.Length; i++)
         {
             gameState.playerList[i].ID = 0;
             gameState.playerList[i].name = string.Empty;
@@ -193,7 +193,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                 // do nothing
                 break;
             case GamePhase.NEWROUND:
-                if (changedProps.ContainsKey("Action") && (int)changedProps["Action"] == 2) //ANTE
+                if (changedProps.ContainsKey("Action") && (int)changedProps["Action"] == (int)PlayerAction.ANTE)
                 {
                     gameState.InsertPlayerInRound(targetPlayer, changedProps);
                     IncreasePot(sessionSettings.Ante);
@@ -800,7 +800,7 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
 
         //Calculate Hole Number
         int holenr = int.Parse(PhotonNetwork.room.CustomProperties["CurrentHole"].ToString());
-        if (holenr == 9)
+        if (holenr == _MaxHoles)
         {
             holenr = 1;
         }
