@@ -453,21 +453,21 @@ public class GameManager : MonoBehaviour {
 
 	void CamerasOff () {
 		_PanelOverview.MoveOff();
-		for (int _clgroup=1; _clgroup<=_MaxHoles; _clgroup++) {
+		for (int _hole=1; _hole<=_MaxHoles; _hole++) {
 			_CameraGolfer.GetComponent<Camera>().enabled=false;
-			GameObject _cameraLookup=GameObject.Find("Hole"+_clgroup+"-Camera");
+			GameObject _cameraLookup=GameObject.Find("Hole"+_hole+"-Camera");
 			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
-			_cameraLookup=GameObject.Find("Hole"+_clgroup+"-Overview-Camera");
+			_cameraLookup=GameObject.Find("Hole"+_hole+"-Overview-Camera");
 			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
-			_cameraLookup=GameObject.Find("Hole"+_clgroup+"-Overview-Camera-Green");
+			_cameraLookup=GameObject.Find("Hole"+_hole+"-Overview-Camera-Green");
 			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
-			_cameraLookup=GameObject.Find("Hole"+_clgroup+"-Hole-Camera");
+			_cameraLookup=GameObject.Find("Hole"+_hole+"-Hole-Camera");
 			if (_cameraLookup != null) {
 				_cameraLookup.GetComponent<Camera>().enabled=false;
 			}
@@ -482,13 +482,13 @@ public class GameManager : MonoBehaviour {
 			}
 		} 
 		CamerasOff();
-		string _texLoc="Hole"+_ovrImgNum.ToString()+"-Overview-Camera";
+		string _cameraName="Hole"+_ovrImgNum.ToString()+"-Overview-Camera";
 		string _texFile="Cam-H"+_ovrImgNum.ToString();
 		if (GolfGame.Instance._IsOnGreen == true || (_Debug == true && _DebugShowGreen == true)) {
-			_texLoc=_texLoc+"-Green";
+			_cameraName=_cameraName+"-Green";
 			_texFile="Cam-Green-H"+_ovrImgNum.ToString();
 		}
-		GameObject _cameraLookup=GameObject.Find(_texLoc);
+		GameObject _cameraLookup=GameObject.Find(_cameraName);
 		_cameraLookup.GetComponent<Camera>().enabled=true;
 		CameraOverviewTexture(_texFile);
 		PhotonRoundTimer.Instance.StopRoundNow();
@@ -670,8 +670,8 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	void MarkersHide () {
-		for (int _cgUnit=1; _cgUnit < 5; _cgUnit++) {
-			_PlayerUIOverhead[_cgUnit].transform.localPosition=new Vector3(0,100,0);
+		for (int _n=1; _n < 5; _n++) {
+			_PlayerUIOverhead[_n].transform.localPosition=new Vector3(0,100,0);
 		}
 	}
 
@@ -887,11 +887,11 @@ public class GameManager : MonoBehaviour {
 			_totalWon += "\n";
 			int _numWinners=_playersWon.Count;
 			int _winCount=0;
-			foreach (KeyValuePair<string, int> _playerWattt in _playersWon) {
+			foreach (KeyValuePair<string, int> _winner in _playersWon) {
 				_winCount++;
 				
-		        string _amount = string.Format("{0:#,0}", _playerWattt.Value);
-				_totalWon += _playerWattt.Key+" won "+_amount;
+		        string _amount = string.Format("{0:#,0}", _winner.Value);
+				_totalWon += _winner.Key+" won "+_amount;
 				if (_winCount < _numWinners) {
 					_totalWon += "; ";
 				}
@@ -1281,51 +1281,51 @@ public class GameManager : MonoBehaviour {
 	}
 	
 	void SetOverheadMarker (string _currentPosition, string _thisMarker, bool _randomize=false) {
-		Transform _cgTee=GameObject.Find(_currentPosition).transform;
-		float _newX=15;
+		Transform _positionTransform=GameObject.Find(_currentPosition).transform;
+		float _newY=15;
 		float _randX=0.0f;
 		float _randZ=0.0f;
-		Transform _markerTee=GameObject.Find(_thisMarker).transform;
+		Transform _markerTransform=GameObject.Find(_thisMarker).transform;
 		if (_randomize) {
 			float _rangeAccept=20;
-			if (_markerTee.position.x > (_cgTee.position.x + _rangeAccept) || _markerTee.position.x < (_cgTee.position.x - _rangeAccept)) {
+			if (_markerTransform.position.x > (_positionTransform.position.x + _rangeAccept) || _markerTransform.position.x < (_positionTransform.position.x - _rangeAccept)) {
 				_randX+=UnityEngine.Random.Range(-2f,2f);
 			}
 			else {
-				_randX=(_markerTee.position.x - _cgTee.position.x);
+				_randX=(_markerTransform.position.x - _positionTransform.position.x);
 			}
-			if (_markerTee.position.z > (_cgTee.position.z + _rangeAccept) || _markerTee.position.z < (_cgTee.position.z - _rangeAccept)) {
+			if (_markerTransform.position.z > (_positionTransform.position.z + _rangeAccept) || _markerTransform.position.z < (_positionTransform.position.z - _rangeAccept)) {
 				_randZ+=UnityEngine.Random.Range(-2f,2f);
 			}
 			else {
-				_randZ=(_markerTee.position.z - _cgTee.position.z );
+				_randZ=(_markerTransform.position.z - _positionTransform.position.z );
 			}
 		}
-		_markerTee.position=new Vector3(_cgTee.position.x+_randX, _newX, _cgTee.position.z+_randZ);	
+		_markerTransform.position=new Vector3(_positionTransform.position.x+_randX, _newY, _positionTransform.position.z+_randZ);	
 		SetOverheadMakerLayers();		
 	}
 	
 	void SetOverheadMakerLayers () {
 		List<float> _sorter=new List<float>();
 		string[] _positions={ "0", "1", "2", "3" };
-		foreach (string _sort in _positions) {
-			Transform _sortAdd=GameObject.Find("Marker_"+_sort).transform;
-			_sorter.Add(_sortAdd.position.x);
+		foreach (string _position in _positions) {
+			Transform _markerTransform=GameObject.Find("Marker_"+_position).transform;
+			_sorter.Add(_markerTransform.position.x);
 		}
 		
 		_sorter.Sort();
 		
 		int _counter=_positions.Length;
-		foreach (float _sortss in _sorter) {
-			foreach (string _posnnn in _positions) {	
-				GameObject _checker=GameObject.Find("Marker_"+_posnnn);
-				if (_checker.transform.position.x == _sortss) {
+		foreach (float _sortedX in _sorter) {
+			foreach (string _position in _positions) {	
+				GameObject _checker=GameObject.Find("Marker_"+_position);
+				if (_checker.transform.position.x == _sortedX) {
 					int _children=_checker.transform.childCount;
 					for (int _child=0; _child < _children; _child++) {
 						_checker.transform.GetChild(_child).GetComponent<SpriteRenderer>().sortingLayerName="Marker_Position_"+_counter.ToString();
 					}
-					if (_posnnn != "tee") {	
-						GameObject _checkerGreen=GameObject.Find("Marker_Green_"+_posnnn);
+					if (_position != "tee") {	
+						GameObject _checkerGreen=GameObject.Find("Marker_Green_"+_position);
 						_children=_checkerGreen.transform.childCount;
 						for (int _child=0; _child < _children; _child++) {
 							_checkerGreen.transform.GetChild(_child).GetComponent<SpriteRenderer>().sortingLayerName="Marker_Position_"+_counter.ToString();
@@ -1554,15 +1554,15 @@ public class GameManager : MonoBehaviour {
 					foreach (PhotonPlayer _player in PhotonNetwork.playerList) {
 						_isCounter++;
 						string _action=_player.customProperties["_CurrentAction"].ToString();
-						GolfGame.BetActions _barct=(GolfGame.BetActions)System.Enum.Parse(typeof(GolfGame.BetActions),_action);
-						if (_barct == GolfGame.BetActions.RAISE) { 
+						GolfGame.BetActions _betAction=(GolfGame.BetActions)System.Enum.Parse(typeof(GolfGame.BetActions),_action);
+						if (_betAction == GolfGame.BetActions.RAISE) { 
 							if (_player.ID != PhotonManager.Instance._MyRoomID) {
 								Debug.Log("ValidateBetEnd() reports player.id="+_player.ID+" has raised and therefore betting cannot end.");
 								_isRaised=true;
 								break;
 							}
 						}			
-						else if (_barct == GolfGame.BetActions.PENDING || _barct == GolfGame.BetActions.READY) { 
+						else if (_betAction == GolfGame.BetActions.PENDING || _betAction == GolfGame.BetActions.READY) { 
 							bool _isPlayerInRound=Boolean.Parse(_player.customProperties["_IsInRound"].ToString());
 							if (_isPlayerInRound == true) {                        
 								Debug.Log("ValidateBetEnd() reports player.id="+_player.ID+" has not yet taken an action and therefore betting cannot end.");

@@ -3,7 +3,7 @@ using System.Collections;
 
 /// <summary>
 /// ManipulateBall is the control for the Sounding ball in the hole scene. Allows the user to spin the ball with a touch and drag action.  
-/// The Ball is the Trigger for the GolferController.  When the ball stops moving the golfer swings and the ball's rotation is reset.
+/// The Ball is the Trigger for the GolferManager.  When the ball stops moving the golfer swings and the ball's rotation is reset.
 /// axis clamp restricts the rotation of the ball in the allowed axis. 
 /// </summary>
 public class ManipulateBall : MonoBehaviour
@@ -14,12 +14,12 @@ public class ManipulateBall : MonoBehaviour
     public bool _ClampAxisX, _ClampAxisY;
     public float _RotSpeed = 10, _LerpSpeed = 1;
     public Vector3 _Speed = new Vector3(), _SpeedAvg = new Vector3();
-    private Quaternion _DefaultPos;
+    private Quaternion _DefaultRotation;
 
     // Use this for initialization
     void Start()
     {
-        _DefaultPos = transform.rotation;
+        _DefaultRotation = transform.rotation;
     }
 
     // Update is called once per frame
@@ -106,7 +106,7 @@ public class ManipulateBall : MonoBehaviour
 
     void ResetRotation()
     {
-        transform.rotation = _DefaultPos;
+        transform.rotation = _DefaultRotation;
     }
 
     void StopMoving()

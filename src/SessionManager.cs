@@ -510,10 +510,10 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
                 break;
             case GamePhase.SWING:
                 {                
-                    int gamestatepost = gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID);
-                    if (gamestatepost != -1)
+                    int gameStatePos = gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID);
+                    if (gameStatePos != -1)
                     {
-                        if (gameState.playerList[gamestatepost].inRound == PlayerState.IN_ROUND)
+                        if (gameState.playerList[gameStatePos].inRound == PlayerState.IN_ROUND)
                         {
                             PlayerAction action = gameState.playerList[gameState.GetGameStatePlayerPos(PhotonNetwork.player.ID)].action;
                             if (action != PlayerAction.SWING && action != PlayerAction.READY && SessionUI.Instance.CurrentState != SessionUIState.SWING && (int)PhotonNetwork.player.CustomProperties["Action"] != (int)PlayerAction.SWING && (int)PhotonNetwork.player.CustomProperties["Action"] != (int)PlayerAction.READY)
@@ -785,10 +785,10 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         gameState.betStarter = gameState.currentPlayer;
     }
 
-    private void SetRoomWinningandNewHole(int out1, int out2, int out3, int out4, int nrOfWinners)
+    private void SetRoomWinningandNewHole(int winPlayer1, int winPlayer2, int winPlayer3, int winPlayer4, int nrOfWinners)
     {
         Debug.Log("Send winnings");
-        gameState.AddPlayerWinnings(out1, out2, out3, out4, nrOfWinners);
+        gameState.AddPlayerWinnings(winPlayer1, winPlayer2, winPlayer3, winPlayer4, nrOfWinners);
         SendGameStateToRoom();
         GoToNextHole();
     }
@@ -1104,10 +1104,10 @@ public class SessionManager : SimpleSingletonBehaviour<SessionManager>
         int _Shot = GolfGame.Instance._CurrentShot - 1;
 
         int _Outcome = GolfGame.Instance._CurrentOutcome;
-        int _RoundNumber = GolfGame.Instance._CurrentRoll;
-        Debug.Log("MoveCamera() called to move ball to " + _Hole + ", " + _Shot + ", " + _Outcome + ", " + _RoundNumber);
+        int _Roll = GolfGame.Instance._CurrentRoll;
+        Debug.Log("MoveCamera() called to move ball to " + _Hole + ", " + _Shot + ", " + _Outcome + ", " + _Roll);
 
-        _BallManager.BallFlyToPosition(_Hole, _Shot, _Outcome, _RoundNumber);
+        _BallManager.BallFlyToPosition(_Hole, _Shot, _Outcome, _Roll);
     }
 
     public void TeeBall()
