@@ -1,4 +1,4 @@
-// Around the game (O1 to O3): the lobby's room list, the register panel and the PlayFab rewards.
+// Around the game: the lobby's room list, the register panel and the PlayFab rewards.
 using System;
 using System.IO;
 using UnityEngine;
@@ -12,7 +12,7 @@ public class AroundTests
     static bool EntryShown(string room, string field) => GameObject.Find(room).transform.Find(field).gameObject.activeSelf;
 
     [Fact]
-    public void O1_LobbyListsEachRoom()
+    public void LobbyListsEachRoom()
     {
         Rig.Start("Ann");
         Scene.BuildLobby();
@@ -42,7 +42,7 @@ public class AroundTests
     }
 
     [Fact]
-    public void O2_RegisterChecksTheNameAndWantsAllThree()
+    public void RegisterChecksTheNameAndWantsAllThree()
     {
         Rig.Start("Ann");
         PanelRegisterInfo panel = Scene.BuildRegister();
@@ -74,7 +74,7 @@ public class AroundTests
     }
 
     [Fact]
-    public void O3_RewardsComeOnce()
+    public void RewardsComeOnce()
     {
         Rig.Start("Ann");
         int credits = PlayFab.PlayFabService.StartingCredits + 2 * PlayFab.PlayFabService.RewardCredits;

@@ -1,4 +1,4 @@
-// The session's jobs (S1 to S8), played as the program joins them: this process is one player, another joins.
+// The session's jobs, played as the program joins them: this process is one player, another joins.
 using System.Linq;
 using Facebook.Unity;
 using UnityEngine;
@@ -33,7 +33,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S1_PlayersTakeSeatsAndSeeTheOverview()
+    public void PlayersTakeSeatsAndSeeTheOverview()
     {
         string room = Rig.Create("Ann", 20);
         using (Player bob = Player.Join(room))
@@ -52,7 +52,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S2_AntePaysIntoThePotAndStartsTheSwing()
+    public void AntePaysIntoThePotAndStartsTheSwing()
     {
         string room = Rig.Create("Ann", 20);
         Assert.Equal("WAITING FOR PLAYERS", Rig.TextOf("buttonText"));
@@ -69,7 +69,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S3_ShotsReachEverySeatAndTheMasterGoesToBet()
+    public void ShotsReachEverySeatAndTheMasterGoesToBet()
     {
         string room = Rig.Create("Ann", 20);
         using (Player bob = Player.Join(room))
@@ -99,7 +99,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S4_BetsGoRoundAndACallEndsTheRound()
+    public void BetsGoRoundAndACallEndsTheRound()
     {
         string room = Rig.Create("Ann", 20);
         using (Player bob = Player.Join(room))
@@ -123,7 +123,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S5_TheLastPlayerLeftTakesThePotAndTheNextHoleStarts()
+    public void TheLastPlayerLeftTakesThePotAndTheNextHoleStarts()
     {
         string room = Rig.Create("Ann", 20);
         using (Player bob = Player.Join(room))
@@ -149,7 +149,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S6_WhenTheMasterLeavesTheNewMasterCarriesOn()
+    public void WhenTheMasterLeavesTheNewMasterCarriesOn()
     {
         Rig.Start("Ann");
         using (Player bob = new Player("--name", "Bob", "--create", "leave-" + System.Environment.ProcessId, "--ante", "20"))
@@ -176,7 +176,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S7_AChatMessageShowsOverTheSeatForFourSeconds()
+    public void AChatMessageShowsOverTheSeatForFourSeconds()
     {
         Rig.Create("Ann");
         UnityEngine.UI.InputField chat = Rig.Find<UnityEngine.UI.InputField>("chatInput");
@@ -199,7 +199,7 @@ public class SessionTests
     }
 
     [Fact]
-    public void S8_ShareAWinOnceWhenLoggedIn()
+    public void ShareAWinOnceWhenLoggedIn()
     {
         Rig.Create("Ann");
         FB.LogInWithReadPermissions();

@@ -1,4 +1,4 @@
-// The older table's jobs (T1 to T7) through GameManager as the program builds it, and the rules they rest on.
+// The older table's jobs through GameManager as the program builds it, and the rules they rest on.
 using System;
 using System.Linq;
 using Facebook.Unity;
@@ -55,7 +55,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T1_TableReportsEachSeatEverySecond()
+    public void TableReportsEachSeatEverySecond()
     {
         string room = Rig.Create("Ann", 20, table: true);
         // Watched from the start: the chat line shows for five report ticks of this process's fast-run frames.
@@ -75,7 +75,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T2_NewHoleWaitsForPlayersThenLocksTheRoom()
+    public void NewHoleWaitsForPlayersThenLocksTheRoom()
     {
         string room = Rig.Create("Ann", 20, table: true);
         // The master moves the room from INITIALIZE to NEW by itself.
@@ -103,7 +103,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T3_TableActsOnEachPhase()
+    public void TableActsOnEachPhase()
     {
         using (Player bob = Seated()[0])
         {
@@ -130,7 +130,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T4_HoleOverPaysTheLastPlayerLeft()
+    public void HoleOverPaysTheLastPlayerLeft()
     {
         using (Player bob = Seated()[0])
         {
@@ -161,7 +161,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T5_DraggedBallSpinsThenTheGolferSwings()
+    public void DraggedBallSpinsThenTheGolferSwings()
     {
         using (Player bob = Seated()[0])
         {
@@ -180,7 +180,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T6_OverviewCamerasAndDebugKeys()
+    public void OverviewCamerasAndDebugKeys()
     {
         Rig.Create("Ann", 20, table: true);
         GameObject.Find("Table").SendMessage("TeeBallTest");
@@ -205,7 +205,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T6_LeaverAndTimeOutPassTheTurn()
+    public void LeaverAndTimeOutPassTheTurn()
     {
         Player[] others = Seated(20, "Bob", "Cid");
         try
@@ -224,7 +224,7 @@ public class TableTests
     }
 
     [Fact]
-    public void T7_PanelRecordsPositionsAndTweens()
+    public void PanelRecordsPositionsAndTweens()
     {
         Host.Reset();
         GameObject canvas = Scene.Obj("Canvas");
