@@ -310,6 +310,11 @@ public class GolfGame : MonoBehaviour
         PlayerManager.Instance.AdjustBank(-amount);
         _CurrentBet += amount;
         _OwedBet = Mathf.Max(0, _RequiredBet - _CurrentBet);
+        _CurrentPot += amount;
+        if (PhotonManager.Instance != null)
+        {
+            PhotonManager.Instance.UpdateCustomRoomPot(_CurrentPot);
+        }
     }
 
     private void Publish()

@@ -117,8 +117,10 @@ public class TableTests
             Phase("BET", "_CurrentPlayer", 1, "_RequiredBet", 40);
             Assert.True(Rig.Shown("_PanelAction"));
             Assert.Equal("Call", Rig.TextOf("_PanelTextCall"));
+            int pot = PhotonManager.Instance.RoomInt("_CurrentPot");
             Rig.Click("Call");
             Assert.Equal(bank - 60, Rig.Balance);
+            Assert.Equal(pot + 40, PhotonManager.Instance.RoomInt("_CurrentPot"));
             // Everyone is done betting: the master moves the room on to SWING.
             Table.GotoWait();
             bob.Do("send Table GotoWait");
